@@ -1,0 +1,31 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void SceneChangeWipesThroughTransitionAndUnloadsIt()
+        {
+            Play.Start("start");
+            Play.Run(0.1f);
+            Assert.Equal("map", SceneManager.GetActiveScene().name);
+            Assert.NotNull(Play.Find<FPSDisplay>());
+
+            Transition.LoadScene("minigame_digger");
+            Play.Run(0.3f);
+            Assert.Contains("Transition", Engine.LoadedSceneNames());
+            Assert.NotNull(Play.Find<ShopController>() ?? (Object)Play.Find<SceneController>());
+            Play.Run(3);
+
+            Assert.Equal(new[] { "minigame_digger" }, Engine.LoadedSceneNames().ToArray());
+            Assert.Null(Play.Find<SceneController>());
+            Assert.NotNull(Play.Find<DiggingGame>());
+            Assert.True(Play.Logged("Sound: woosh"));
+            Play.NoExceptions();
+        }
+    }
+}
