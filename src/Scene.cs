@@ -109,10 +109,10 @@ public class Scene : MonoBehaviour
         GameObject go = a_item.ItemSprite();
         go.transform.SetParent(transform, false);
         go.transform.localScale = new Vector3(2.0f, 2.0f, 1.0f);
+        go.GetComponent<SpriteRenderer>().sprite.name = a_item.type;
         Rect rect = a_item.sceneRect;
-        // The sprite's pivot is its top-left corner, or top-right when mirrored.
-        float left = go.GetComponent<SpriteRenderer>().flipX ? rect.xMax : rect.xMin;
-        go.transform.position = new Vector3(left / PIXELS_PER_UNIT, (SCENE_HEIGHT - rect.yMin) / PIXELS_PER_UNIT, a_item == Background ? 1 : 0);
+        // A top-left pivot, or a top-right one flipped, puts the sprite right and down of its position.
+        go.transform.position = new Vector3(rect.xMin / PIXELS_PER_UNIT, (SCENE_HEIGHT - rect.yMin) / PIXELS_PER_UNIT, a_item == Background ? 1 : 0);
         return go;
     }
 

@@ -23,6 +23,14 @@ namespace Tests
             return data;
         }
 
+        /// <summary>A data folder with the starter pack's land 0 installed, as the update scene leaves it.</summary>
+        public static string Installed()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            System.IO.Compression.ZipFile.ExtractToDirectory(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "StarterPack.zip"), data);
+            return data;
+        }
+
         public static void Run(float a_seconds)
         {
             Engine.Run(a_seconds);
@@ -38,6 +46,11 @@ namespace Tests
                 Engine.Frame();
                 Thread.Sleep(5);
             }
+        }
+
+        public static void Tap(Vector3 a_world)
+        {
+            Engine.Tap(a_world.x, a_world.y);
         }
 
         public static void Click(string a_path)

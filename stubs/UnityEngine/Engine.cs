@@ -284,7 +284,9 @@ namespace UnityEngine
                 }
                 if (shows.Count > 0)
                 {
-                    Vector3 p = go.transform.position;
+                    // A sprite's position is the middle of what it shows.
+                    SpriteRenderer shown = go.GetComponent<SpriteRenderer>();
+                    Vector3 p = shown != null && shown.sprite != null ? shown.bounds.center : go.transform.position;
                     lines.Add(PathOf(go) + " (" + p.x.ToString("0.##", CultureInfo.InvariantCulture) + ", " + p.y.ToString("0.##", CultureInfo.InvariantCulture) + "): " + string.Join(", ", shows));
                 }
             }

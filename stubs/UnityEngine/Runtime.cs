@@ -332,6 +332,8 @@ namespace UnityEngine
                 Vector3 s = transform.localScale;
                 Vector2 local = size;
                 Vector3 offset = sprite == null ? Vector3.zero : sprite.bounds.center;
+                // Flipping mirrors the sprite around its pivot.
+                offset.x = flipX ? -offset.x : offset.x;
                 return new Bounds(transform.position + new Vector3(offset.x * s.x, offset.y * s.y, 0), new Vector3(Math.Abs(local.x * s.x), Math.Abs(local.y * s.y), 0));
             }
         }
