@@ -80,7 +80,7 @@ namespace Example
             tile.Chest = Placeholder("chest");
             tile.Monster = Placeholder("monster");
 
-            _banner = Ui("Banner", null, 540, 960, 900, 400);
+            _banner = Ui("Banner", null, 0, 0, 900, 400);
             Banner banner = _banner.Add<Banner>();
             banner.UpperText = Text("Upper", _banner.transform, "", 0, 120);
             banner.LowerText = Text("Lower", _banner.transform, "", 0, -120);

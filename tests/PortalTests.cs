@@ -15,6 +15,7 @@ namespace Tests
             Play.Start("start", a_dataPath: data);
             PlayerPrefs.SetInt("plays_0_0", a_plays);
             Random.InitState(a_seed);
+            CoreGameData.CurrentScene = 0;
             Play.Start(Example.Scenes.PORTAL, a_dataPath: data);
             return Play.Find<HiddenObjectGame>();
         }
