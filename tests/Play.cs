@@ -53,6 +53,12 @@ namespace Tests
             Engine.Tap(a_world.x, a_world.y);
         }
 
+        /// <summary>A private field of the game's, read as a test must see it.</summary>
+        public static T Field<T>(object a_target, string a_name)
+        {
+            return (T)a_target.GetType().GetField(a_name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(a_target);
+        }
+
         public static void Click(string a_path)
         {
             Assert.True(Engine.Click(a_path), "nothing to click at " + a_path);

@@ -266,8 +266,8 @@ namespace Match3
   
 
         /// <summary>
-        /// Rebuilds the combo list from scratch; when a_testForBonus is true a bonus piece on the
-        /// bottom row also counts as a one-piece combo.
+        /// Rebuilds the combo list from scratch; when a_testForBonus is true and the bonus piece is
+        /// in use, a bonus piece on the bottom row also counts as a one-piece combo.
         /// </summary>
         private void lookForCombos(bool a_testForBonus = true)
         {
@@ -276,7 +276,7 @@ namespace Match3
 
             lookForHorizontalCombos();
             lookForVerticalCombos();
-            if (a_testForBonus)
+            if (a_testForBonus && _useBonusPiece)
             {
                 testBonusBottom();
             }
