@@ -127,7 +127,8 @@ public class Scene : MonoBehaviour
 
     void Update()
     {
-        if (!Input.GetMouseButtonDown(0))
+        // A tap counts when it is released, after the UI has had it.
+        if (!Input.GetMouseButtonUp(0))
         {
             return;
         }

@@ -68,8 +68,8 @@ public class ShopEntryController : MonoBehaviour
 
 		_buyButtonCallback = a_buyButtonCallback;
 
-		_buyButtonText = buyButton.GetComponentInChildren<TextMeshProUGUI>();
-		_useButtonText = useButton.GetComponentInChildren<TextMeshProUGUI>();
+		_buyButtonText = buyButton.GetComponentInChildren<TextMeshProUGUI>(true);
+		_useButtonText = useButton.GetComponentInChildren<TextMeshProUGUI>(true);
 
 		if(_item.id == "unlimited_energy" && Storage.HasUnlimitedEnergy)
 		{

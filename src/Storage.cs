@@ -10,6 +10,7 @@ using UnityEngine;
 public static class Storage
 {
     public const int START_COINS = 100;
+    public const int START_ENERGY = 50;
     public const int MAX_ENERGY = 100;
     public const int MAX_STARS_PER_PORTAL = 3;
     public const float POTION_MINUTES = 30;
@@ -22,7 +23,7 @@ public static class Storage
 
     public static int Energy
     {
-        get { return PlayerPrefs.GetInt("energy", MAX_ENERGY); }
+        get { return PlayerPrefs.GetInt("energy", START_ENERGY); }
         set { PlayerPrefs.SetInt("energy", Mathf.Min(value, MAX_ENERGY)); }
     }
 

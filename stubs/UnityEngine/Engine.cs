@@ -28,6 +28,7 @@ namespace UnityEngine
         private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
         private static bool _initialised;
         private static SceneData _building;
+        private static Action _pendingClick;
 
         internal static SceneData ActiveScene;
         internal static SceneData DontDestroyScene = new SceneData { Name = "DontDestroyOnLoad" };
@@ -108,6 +109,13 @@ namespace UnityEngine
         {
             Time.Advance(a_deltaTime);
             Input.BeginFrame();
+            if (_pendingClick != null)
+            {
+                // A button's click comes with the release, before the scripts' Update.
+                Action click = _pendingClick;
+                _pendingClick = null;
+                call(click);
+            }
             if (Input.GetMouseButtonDown(0) && !Input.PressIsUI)
             {
                 sendMouseDown();
@@ -172,9 +180,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Presses the UI object at a hierarchy path: its Button's onClick, or its pointer-down
-        /// handlers. The press also reaches Input, as a touch on a device does. Returns false for an
-        /// unknown path.
+        /// Presses the UI object at a hierarchy path: its pointer-down handlers at the press, its
+        /// Button's onClick at the release. The press also reaches Input, as a touch on a device
+        /// does. Returns false for an unknown path.
         /// </summary>
         public static bool Click(string a_path)
         {
@@ -185,11 +193,7 @@ namespace UnityEngine
             }
             EventSystem.current.currentSelectedGameObject = go;
             Button button = go.GetComponent<Button>();
-            if (button != null)
-            {
-                call(() => button.onClick.Invoke());
-            }
-            else
+            if (button == null)
             {
                 foreach (IPointerDownHandler handler in go.GetComponents<IPointerDownHandler>())
                 {
@@ -198,6 +202,10 @@ namespace UnityEngine
             }
             Input.QueuePress(go.transform.position, true);
             Frame();
+            if (button != null)
+            {
+                _pendingClick = () => button.onClick.Invoke();
+            }
             Frame();
             return true;
         }
