@@ -245,7 +245,7 @@ public class HiddenObjectGame : MonoBehaviour
         }
 
         // Pitch rises with each wrong tap in the burst, e.g. the third gives 0.8.
-        SoundController.playSound("error", 1, 0.2f + (_errorTouches / 5.0f), 0.0f, 0.0f, 1.0f);
+        SoundController.playSound("error", 1, -1.0f, 0.0f, 0.0f, 0.2f + (_errorTouches / 5.0f));
 
         // Five quick wrong taps lock the scene for five seconds.
         if (_errorTouches >= 5)

@@ -61,6 +61,7 @@ namespace Tests
                 Play.Tap(EMPTY_SPOT);
             }
             Assert.True(Scene.Inst.locked);
+            Assert.Contains("Sound: error volume 1 pitch 1.2", Engine.Log);
             Item item = Scene.Inst.ItemsToFind[0];
             Play.Tap(Scene.Inst.WorldCenter(item));
             Assert.False(item.isFound);

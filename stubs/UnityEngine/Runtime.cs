@@ -467,7 +467,7 @@ namespace UnityEngine
         {
             _playing = true;
             _startsAt = Time.unscaledTime + a_delay;
-            Debug.Log("Sound: " + (clip != null ? clip.name : "(no clip)") + (mute ? " (muted)" : string.Empty) + FormattableString.Invariant($" volume {volume:0.##}"));
+            Debug.Log("Sound: " + (clip != null ? clip.name : "(no clip)") + (mute ? " (muted)" : string.Empty) + FormattableString.Invariant($" volume {volume:0.##}") + (pitch != 1 ? FormattableString.Invariant($" pitch {pitch:0.##}") : string.Empty));
         }
 
         public void Stop()
