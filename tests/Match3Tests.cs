@@ -92,7 +92,17 @@ namespace Tests
             Dictionary<int, MonsterController> pieces = Play.Field<Dictionary<int, MonsterController>>(a_board, "_pieces");
             Play.Tap(pieces[logic.getPieceIdAt(a_x1, a_y1)].transform.position);
             Play.Tap(pieces[logic.getPieceIdAt(a_x2, a_y2)].transform.position);
-            Play.Run(3);
+            settle(a_board);
+        }
+
+        /// <summary>Runs until no piece is busy and the board is ready for a move again.</summary>
+        private static void settle(BoardController a_board)
+        {
+            Play.Run(0.5f);
+            for (int frame = 0; frame < 1200 && !(BoardController.BusyCounter == 0 && Play.Field<object>(a_board, "state").ToString() == "ready"); frame++)
+            {
+                Engine.Frame();
+            }
         }
 
         /// <summary>One move left, spent on a swap that makes no line; then the board waits two seconds.</summary>
@@ -132,14 +142,19 @@ namespace Tests
             }
             logic.changePieceItem(logic.getPieceIdAt(2, a_row - 1), 5);
             swap(board, 2, a_row - 1, 2, a_row);
-            Assert.Equal(Match3Logic.BOMBPIECE, logic.getItemAt(2, a_row));
+            // Refills may cascade under the bomb and move it down its column.
+            int cell = Enumerable.Range(0, WIDTH * HEIGHT).Single(i => logic.getItemAt(i % WIDTH, i / WIDTH) == Match3Logic.BOMBPIECE);
+            int column = cell % WIDTH;
+            int row = cell / WIDTH;
+            Assert.Equal(2, column);
+            Assert.True(row >= a_row);
             Assert.Equal("29", board.StepCounter.text);
 
-            List<int> cleared = Enumerable.Range(0, WIDTH).Select(x => logic.getPieceIdAt(x, a_row))
-                .Concat(Enumerable.Range(0, HEIGHT).Select(y => logic.getPieceIdAt(2, y))).ToList();
+            List<int> cleared = Enumerable.Range(0, WIDTH).Select(x => logic.getPieceIdAt(x, row))
+                .Concat(Enumerable.Range(0, HEIGHT).Select(y => logic.getPieceIdAt(column, y))).ToList();
             Dictionary<int, MonsterController> pieces = Play.Field<Dictionary<int, MonsterController>>(board, "_pieces");
-            Play.Tap(pieces[logic.getPieceIdAt(2, a_row)].transform.position);
-            Play.Run(3);
+            Play.Tap(pieces[logic.getPieceIdAt(column, row)].transform.position);
+            settle(board);
             Assert.All(cleared, id => Assert.Null(logic.getPosFor(id)));
             Assert.All(Enumerable.Range(0, WIDTH * HEIGHT), i => Assert.NotEqual(-1, logic.getPieceIdAt(i % WIDTH, i / WIDTH)));
             Assert.Equal("28", board.StepCounter.text);
