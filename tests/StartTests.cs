@@ -18,7 +18,7 @@ namespace Tests
             Transition.LoadScene("minigame_digger");
             Play.Run(0.3f);
             Assert.Contains("Transition", Engine.LoadedSceneNames());
-            Assert.NotNull(Play.Find<ShopController>() ?? (Object)Play.Find<SceneController>());
+            Assert.NotNull(Play.Find<SceneController>());
             Play.Run(3);
 
             Assert.Equal(new[] { "minigame_digger" }, Engine.LoadedSceneNames().ToArray());
