@@ -40,16 +40,13 @@ namespace UnityEngine
     {
         Began,
         Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch
     {
         public TouchPhase phase { get; set; }
         public Vector2 position { get; set; }
-        public int fingerId { get; set; }
     }
 
     /// <summary>
@@ -69,7 +66,6 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int a_button) { return a_button == 0 && _down; }
         public static bool GetMouseButtonUp(int a_button) { return a_button == 0 && _up; }
-        public static bool GetMouseButton(int a_button) { return a_button == 0 && _down; }
         public static int touchCount { get { return _touches.Length; } }
         public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
         public static Touch GetTouch(int a_index) { return _touches[a_index]; }
@@ -163,7 +159,6 @@ namespace UnityEngine
 
         public static bool HasKey(string a_key) { return _values.ContainsKey(a_key); }
         public static void SetInt(string a_key, int a_value) { set(a_key, a_value.ToString(CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string a_key, float a_value) { set(a_key, a_value.ToString("R", CultureInfo.InvariantCulture)); }
         public static void SetString(string a_key, string a_value) { set(a_key, a_value.Replace("\n", " ")); }
 
         public static int GetInt(string a_key, int a_default = 0)
@@ -478,9 +473,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight
+        UpperLeft
     }
 
     public class GUIStyleState
