@@ -30,7 +30,7 @@ namespace Example
         private static GameObject _itemsPanelEntry;
 
         /// <summary>The content server's address the update scene uses.</summary>
-        public static string ServerUrl = "http://127.0.0.1:8765/";
+        public static string ServerUrl = string.Empty;
 
         public static void Register()
         {
