@@ -13,13 +13,8 @@ public static class ItemsAndCollections
     public static void Load()
     {
         _items = new List<CollectionItem>();
-        foreach (string line in Resources.Load<TextAsset>("items").text.Split('\n'))
+        foreach (string[] f in readTable("items", 7))
         {
-            string[] f = line.Trim().Split('\t');
-            if (f.Length < 7 || line.StartsWith("#"))
-            {
-                continue;
-            }
             _items.Add(new CollectionItem
             {
                 id = f[0],
@@ -31,6 +26,24 @@ public static class ItemsAndCollections
                 portal = f[6] == "-" ? -1 : int.Parse(f[6])
             });
         }
+    }
+
+    /// <summary>
+    /// The rows of a tab-separated resource with a_columns fields; lines starting with # are
+    /// comments.
+    /// </summary>
+    internal static List<string[]> readTable(string a_resource, int a_columns)
+    {
+        List<string[]> rows = new List<string[]>();
+        foreach (string line in Resources.Load<TextAsset>(a_resource).text.Split('\n'))
+        {
+            string[] fields = line.Trim().Split('\t');
+            if (fields.Length == a_columns && !line.StartsWith("#"))
+            {
+                rows.Add(fields);
+            }
+        }
+        return rows;
     }
 
     public static CollectionItem getItem(string a_id)

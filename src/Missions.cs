@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// A land's mission: it needs one mission item, and is complete once its progress is recorded.
@@ -34,13 +33,9 @@ public static class Missions
     public static void Load()
     {
         _missions = new List<Mission>();
-        foreach (string line in Resources.Load<TextAsset>("missions").text.Split('\n'))
+        foreach (string[] f in ItemsAndCollections.readTable("missions", 3))
         {
-            string[] f = line.Trim().Split('\t');
-            if (f.Length == 3 && !line.StartsWith("#"))
-            {
-                _missions.Add(new Mission { id = int.Parse(f[0]), land = int.Parse(f[1]), item = f[2] });
-            }
+            _missions.Add(new Mission { id = int.Parse(f[0]), land = int.Parse(f[1]), item = f[2] });
         }
     }
 

@@ -81,12 +81,14 @@ public static class Storage
 
     public static void AddInventoryItem(string a_id)
     {
-        PlayerPrefs.SetInt(inventoryKey(a_id), PlayerPrefs.GetInt(inventoryKey(a_id)) + 1);
+        string key = inventoryKey(a_id);
+        PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key) + 1);
     }
 
     public static void RemoveInventoryItem(string a_id)
     {
-        PlayerPrefs.SetInt(inventoryKey(a_id), Mathf.Max(PlayerPrefs.GetInt(inventoryKey(a_id)) - 1, 0));
+        string key = inventoryKey(a_id);
+        PlayerPrefs.SetInt(key, Mathf.Max(PlayerPrefs.GetInt(key) - 1, 0));
     }
 
     /// <summary>
@@ -178,7 +180,12 @@ public static class Storage
 
     public static int getStarsForPortal(int a_scene)
     {
-        return Mathf.Min(getScenePlays(a_scene), MAX_STARS_PER_PORTAL);
+        return getStarsForPortal(CurrentLand, a_scene);
+    }
+
+    private static int getStarsForPortal(int a_land, int a_scene)
+    {
+        return Mathf.Min(getScenePlays(a_land, a_scene), MAX_STARS_PER_PORTAL);
     }
 
     public static int StarsForLand()
@@ -191,7 +198,7 @@ public static class Storage
         int stars = 0;
         for (int scene = 0; scene < Portal.PORTALS_PER_LAND; scene++)
         {
-            stars += Mathf.Min(getScenePlays(a_land, scene), MAX_STARS_PER_PORTAL);
+            stars += getStarsForPortal(a_land, scene);
         }
         return stars;
     }

@@ -150,8 +150,14 @@ namespace DG.Tweening
 
         public static Tweener To(DOGetter<float> a_getter, DOSetter<float> a_setter, float a_endValue, float a_duration)
         {
+            return To(a_setter.Target, a_getter, a_setter, a_endValue, a_duration);
+        }
+
+        /// <summary>A float from its value at the start to the end value, killed through a_target.</summary>
+        internal static Tweener To(object a_target, DOGetter<float> a_getter, DOSetter<float> a_setter, float a_endValue, float a_duration)
+        {
             float start = 0;
-            return Add(a_setter.Target, a_duration, () => start = a_getter(), t => a_setter(start + (a_endValue - start) * t));
+            return Add(a_target, a_duration, () => start = a_getter(), t => a_setter(start + (a_endValue - start) * t));
         }
 
         internal static float Evaluate(Ease a_ease, float t)
@@ -289,8 +295,7 @@ namespace DG.Tweening
 
         public static Tweener DOIntensity(this Light a_target, float a_end, float a_duration)
         {
-            float start = 0;
-            return DOTween.Add(a_target, a_duration, () => start = a_target.intensity, t => a_target.intensity = start + (a_end - start) * t);
+            return DOTween.To(a_target, () => a_target.intensity, v => a_target.intensity = v, a_end, a_duration);
         }
 
         /// <summary>Shakes around the start position, ending exactly where it started.</summary>
@@ -330,8 +335,7 @@ namespace DG.Tweening
     {
         public static Tweener DOFillAmount(this Image a_target, float a_end, float a_duration)
         {
-            float start = 0;
-            return DOTween.Add(a_target, a_duration, () => start = a_target.fillAmount, t => a_target.fillAmount = start + (a_end - start) * t);
+            return DOTween.To(a_target, () => a_target.fillAmount, v => a_target.fillAmount = v, a_end, a_duration);
         }
 
         public static Tweener DOAnchorPosY(this RectTransform a_target, float a_end, float a_duration, bool a_snapping = false)
@@ -351,13 +355,12 @@ namespace DG.Tweening
     {
         public static Tweener DOFade(this SpriteRenderer a_target, float a_end, float a_duration)
         {
-            float start = 0;
-            return DOTween.Add(a_target, a_duration, () => start = a_target.color.a, t =>
+            return DOTween.To(a_target, () => a_target.color.a, v =>
             {
                 Color c = a_target.color;
-                c.a = start + (a_end - start) * t;
+                c.a = v;
                 a_target.color = c;
-            });
+            }, a_end, a_duration);
         }
     }
 

@@ -137,9 +137,10 @@ namespace UnityEngine
                 }
             }
             call(() => DG.Tweening.DOTween.Tick(Time.deltaTime, Time.unscaledDeltaTime));
-            LayoutGroup.ApplyAll(activeBehaviours().OfType<LayoutGroup>());
+            behaviours = activeBehaviours();
+            LayoutGroup.ApplyAll(behaviours.OfType<LayoutGroup>());
             GuiLabels.Clear();
-            foreach (MonoBehaviour mono in activeBehaviours())
+            foreach (MonoBehaviour mono in behaviours)
             {
                 Send(mono, "OnGUI");
             }
