@@ -147,8 +147,6 @@ namespace Example
             detail.Icon = Image("Icon", detail.Panel.transform, null, 0, 200);
             detail.Name = Text("Name", detail.Panel.transform, "", 0, 50);
             detail.Description = Text("Description", detail.Panel.transform, "", 0, -50);
-            detail.Count = Text("Count", detail.Panel.transform, "", 0, -150);
-            detail.Price = Text("Price", detail.Panel.transform, "", 0, -200);
             Button("CloseButton", detail.Panel.transform, "X", detail.Close, 350, 350);
 
             Button("BackKey", canvas.transform, Translations.translate("map_back"), SoftKeys.BackKeyPressed, -440, 880);
@@ -204,7 +202,7 @@ namespace Example
             PotionsController potions = Ui("Potions", canvas.transform, 300, 780).Add<PotionsController>();
             potions.ActivePotions = Text("ActivePotions", potions.transform);
 
-            GameObject inventoryButton = Button("InventoryButton", canvas.transform, "Inventory", null, 400, -850).gameObject;
+            GameObject inventoryButton = Button("InventoryButton", canvas.transform, Translations.translate("map_inventory"), null, 400, -850).gameObject;
             ShopController shop = shopPanel(canvas.transform, inventoryButton);
             Button("ShopButton", canvas.transform, Translations.translate("map_shop"), () => shop.Open(), -400, -850);
 

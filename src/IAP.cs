@@ -29,17 +29,12 @@ public class IAP : MonoBehaviour
     }
 
     /// <summary>
-    /// a_onSuccess gets the product id; an unknown product fails.
+    /// a_onSuccess gets the product id.
     /// </summary>
     public static void BuyProductID(string a_productId, System.Action<string> a_onSuccess, System.Action a_onFail, int a_priceInCents)
     {
         Product product = Store.WithID(a_productId);
         Debug.Log("Buying " + a_productId + " for " + a_priceInCents + " cents");
-        if (product == null)
-        {
-            a_onFail();
-            return;
-        }
         Store.InitiatePurchase(product, p => a_onSuccess(p.id), p => a_onFail());
     }
 }

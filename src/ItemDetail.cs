@@ -13,8 +13,6 @@ public class ItemDetail : MonoBehaviour
     public Image Icon;
     public TextMeshProUGUI Name;
     public TextMeshProUGUI Description;
-    public TextMeshProUGUI Count;
-    public TextMeshProUGUI Price;
 
     void Awake()
     {
@@ -23,7 +21,8 @@ public class ItemDetail : MonoBehaviour
     }
 
     /// <summary>
-    /// Optionally with the count held and the price; its close button (or the back key) closes it.
+    /// Its close button (or the back key) closes it. The panel has no count or price line, and its
+    /// only caller asks for neither.
     /// </summary>
     public void Show(string a_id, bool a_showCount = false, bool a_showPrice = false, bool a_closable = true)
     {
@@ -31,8 +30,6 @@ public class ItemDetail : MonoBehaviour
         Icon.sprite = ItemsInAtlas.Inst.getItemSprite(a_id);
         Name.text = item.name;
         Description.text = item.description;
-        Count.text = a_showCount ? item.InventoryCount + "x" : string.Empty;
-        Price.text = a_showPrice ? string.Empty + item.price : string.Empty;
         Panel.SetActive(true);
         if (a_closable)
         {

@@ -1,35 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// A small shop popup listing one kind of item for a screen.
-/// </summary>
-public class MiniShop : MonoBehaviour
-{
-    public GameObject ShopEntryPrefab;
-    public Transform Content;
-
-    protected void reloadEntries(ItemType a_type, string a_screen, System.Action a_buyCallback)
-    {
-        foreach (Transform entry in Content)
-        {
-            Destroy(entry.gameObject);
-        }
-        foreach (CollectionItem item in ItemsAndCollections.getItemsOfType(a_type))
-        {
-            GameObject obj = Instantiate(ShopEntryPrefab, Content);
-            obj.GetComponent<ShopEntryController>().Init(item, a_screen, null, a_buyCallback);
-        }
-    }
-}
-
-/// <summary>
 /// The coin packs in a small popup, opened where the player lacks coins; closes after a purchase.
 /// </summary>
-public class MiniCoinShop : MiniShop
+public class MiniCoinShop : MonoBehaviour
 {
     public static MiniCoinShop Inst;
 
     public GameObject Panel;
+    public GameObject ShopEntryPrefab;
+    public Transform Content;
 
     private System.Action _onDone;
 
@@ -43,7 +23,15 @@ public class MiniCoinShop : MiniShop
     {
         _onDone = a_onDone;
         Panel.SetActive(true);
-        reloadEntries(ItemType.currency, "mini_coin_shop", Close);
+        foreach (Transform entry in Content)
+        {
+            Destroy(entry.gameObject);
+        }
+        foreach (CollectionItem item in ItemsAndCollections.getItemsOfType(ItemType.currency))
+        {
+            GameObject obj = Instantiate(ShopEntryPrefab, Content);
+            obj.GetComponent<ShopEntryController>().Init(item, "mini_coin_shop", null, Close);
+        }
     }
 
     public void Close()
@@ -57,23 +45,23 @@ public class MiniCoinShop : MiniShop
 }
 
 /// <summary>
-/// The energy items, offered when energy runs low.
+/// The energy screen. Nothing in this release spends energy, so nothing opens one, and it has no
+/// entries to reload.
 /// </summary>
-public class EnergyScreen : MiniShop
+public class EnergyScreen : MonoBehaviour
 {
     public void reloadShopEntries()
     {
-        reloadEntries(ItemType.energy, "energy_screen", reloadShopEntries);
     }
 }
 
 /// <summary>
-/// The creature-card eggs.
+/// The creature-card egg shop, left out with the creature game (ReleaseConfig); it has no entries
+/// to reload.
 /// </summary>
-public class MiniCardShop : MiniShop
+public class MiniCardShop : MonoBehaviour
 {
     public void reloadShopEntries()
     {
-        reloadEntries(ItemType.egg, "card_screen", reloadShopEntries);
     }
 }

@@ -88,7 +88,7 @@ public static class Storage
     public static void RemoveInventoryItem(string a_id)
     {
         string key = inventoryKey(a_id);
-        PlayerPrefs.SetInt(key, Mathf.Max(PlayerPrefs.GetInt(key) - 1, 0));
+        PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key) - 1);
     }
 
     /// <summary>

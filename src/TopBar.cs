@@ -21,7 +21,7 @@ public class TopBar : MonoBehaviour
     void Update()
     {
         Coins.text = string.Empty + Storage.Coins;
-        Energy.text = _unlimited ? "unlimited" : Storage.Energy + " / " + Storage.MAX_ENERGY;
+        Energy.text = _unlimited ? Translations.translate("top_bar_unlimited") : Storage.Energy + " / " + Storage.MAX_ENERGY;
     }
 
     /// <summary>

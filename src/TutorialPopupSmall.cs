@@ -14,7 +14,6 @@ public class TutorialPopupSmall : MonoBehaviour
 
     private Tween _timer;
     private bool _closeOnTap;
-    private bool _blocking;
     private int _shownInFrame;
 
     void Awake()
@@ -24,19 +23,14 @@ public class TutorialPopupSmall : MonoBehaviour
     }
 
     /// <summary>
-    /// A blocking hint counts as an open panel until it closes.
+    /// The hints of this game never block the scene (a_blocking is false at every call).
     /// </summary>
     public void show(string a_id, float a_duration = 0.0f, bool a_blocking = false, bool a_closeOnTap = true)
     {
         Text.text = Translations.translate(a_id);
         Panel.SetActive(true);
         _closeOnTap = a_closeOnTap;
-        _blocking = a_blocking;
         _shownInFrame = Time.frameCount;
-        if (_blocking)
-        {
-            GlobalUICanvas.Inst.PanelIsOpen("tutorial_small", false);
-        }
         if (_timer != null)
         {
             _timer.Kill();
@@ -59,9 +53,5 @@ public class TutorialPopupSmall : MonoBehaviour
     public void Close()
     {
         Panel.SetActive(false);
-        if (_blocking)
-        {
-            GlobalUICanvas.Inst.PanelIsClosed("tutorial_small");
-        }
     }
 }

@@ -54,16 +54,6 @@ namespace UnityEngine.Purchasing
             }
         }
 
-        /// <summary>Test side only: the product holds a receipt, as if bought before.</summary>
-        public static void SetReceiptForTest(string a_id)
-        {
-            if (!_products.ContainsKey(a_id))
-            {
-                _products[a_id] = new Product(a_id);
-            }
-            _products[a_id].hasReceipt = true;
-        }
-
         /// <summary>Test side only: later purchases succeed (true) or fail (false).</summary>
         public static void SetPurchasesSucceedForTest(bool a_succeed)
         {

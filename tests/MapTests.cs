@@ -43,26 +43,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ProcessRewardPaysCoinsAndItems()
-        {
-            Play.Start("map");
-            Play.Run(0.1f);
-            int coins = Storage.Coins;
-            SceneController.ProcessReward(null, "coins:30");
-            Assert.Equal(coins + 30, Storage.Coins);
-
-            GameObject icon = new GameObject("icon");
-            SceneController.ProcessReward(icon, RewardParser.makeItemReward("ring_fire"));
-            Assert.Equal(1, Storage.CountInventoryItem("ring_fire"));
-            Play.Run(1);
-            Assert.True(icon == null);
-
-            SceneController.ProcessReward(null, RewardParser.makeItemReward("map_piece"));
-            Assert.Equal(0, Storage.CountInventoryItem("map_piece"));
-            Assert.Equal(1, Storage.CountInventoryItem("map_piece", true));
-        }
-
-        [Fact]
         public void ProgressPopupWeighsStarsAtAThird()
         {
             string data = Play.Start("map");

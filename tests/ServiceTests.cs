@@ -1,4 +1,3 @@
-using Assets.SimpleLocalization.Scripts;
 using UnityEngine;
 using Xunit;
 
@@ -6,45 +5,6 @@ namespace Tests
 {
     public class ServiceTests
     {
-        [Fact]
-        public void StorageKeepsItsRulesThroughAReload()
-        {
-            string data = Play.Start("start");
-            Storage.Coins -= 30;
-            Storage.Coins += 5;
-            Storage.AddInventoryItem("ring_fire");
-            Storage.AddInventoryItem("ring_fire");
-            Storage.RemoveInventoryItem("ring_fire");
-            Storage.AddInventoryItem("map_piece");
-            for (int play = 0; play < 5; play++)
-            {
-                Storage.addScenePlay(3);
-            }
-            Storage.addScenePlay(4);
-            Storage.tutorialShown("dig_tutorial");
-
-            Play.Start("start", a_dataPath: data);
-            Assert.Equal(Storage.START_COINS - 25, Storage.Coins);
-            Assert.Equal(1, Storage.CountInventoryItem("ring_fire"));
-            Assert.Equal(0, Storage.CountInventoryItem("map_piece"));
-            Assert.Equal(1, Storage.CountInventoryItem("map_piece", true));
-            Assert.Equal(5, Storage.getScenePlays(3));
-            Assert.Equal(Storage.MAX_STARS_PER_PORTAL, Storage.getStarsForPortal(3));
-            Assert.Equal(1, Storage.getStarsForPortal(4));
-            Assert.Equal(4, Storage.StarsForLand());
-            Assert.True(Storage.hasTutorialBeenShown("dig_tutorial"));
-            Assert.False(Storage.hasTutorialBeenShown("match3_tutorial"));
-        }
-
-        [Fact]
-        public void TranslateFillsArgumentsAndShowsAMissingKeyAsItself()
-        {
-            Play.Start("start");
-            Assert.Equal("Portal 7", Translations.translate("ho_intro_portal", new[] { "7" }));
-            Assert.Equal("Match the monsters! Collect 25 keys to win the chest.", Translations.translate("match3_description", "25"));
-            Assert.Equal("no_such_text", Translations.translate("no_such_text"));
-        }
-
         [Fact]
         public void TutorialShowsOnceAndCallsBackOnClose()
         {

@@ -366,18 +366,13 @@ namespace UnityEngine
         public float intensity = 1;
     }
 
-    /// <summary>Physics is not simulated: a force only sets the body moving at that velocity.</summary>
+    /// <summary>Physics is not simulated: a body holds its settings, and a force moves nothing.</summary>
     public class Rigidbody : Component
     {
         public bool isKinematic = true;
-        public Vector3 velocity;
 
         public void AddForceAtPosition(Vector3 a_force, Vector3 a_position)
         {
-            if (!isKinematic)
-            {
-                velocity = velocity + a_force;
-            }
         }
     }
 
