@@ -13,9 +13,12 @@ public class PopupEffect : MonoBehaviour
         transform.localScale = Vector3.one;
     }
 
+    /// <summary>
+    /// Closes without a click of its own; the portal game's Continue plays one before it.
+    /// </summary>
     public void disable()
     {
-        disableWithCallback(null);
+        disableWithCallback(null, false);
     }
 
     /// <summary>

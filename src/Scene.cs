@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using DG.Tweening;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// A portal's playing field. It loads the scene's items from the land's content in the data folder
@@ -137,7 +138,8 @@ public class Scene : MonoBehaviour
             IgnoreNextClick = false;
             return;
         }
-        if (locked)
+        // A release on a button over the scene belongs to the button.
+        if (locked || EventSystem.current.IsPointerOverGameObject())
         {
             return;
         }

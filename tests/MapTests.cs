@@ -20,6 +20,11 @@ namespace Tests
             TreasureChestReward chest = Play.Find<TreasureChestReward>();
             Assert.NotNull(chest);
             Assert.Equal(string.Empty, SceneController.rewardOnLoadMap);
+            // The open chest blocks the map's buttons.
+            Play.Click("MapCanvas/ProgressButton");
+            Play.Click("MapCanvas/ShopButton");
+            Assert.Null(Play.Find<ProgressController>());
+            Assert.False(GlobalUICanvas.Inst.IsPanelOpen("shop"));
 
             Play.Click(a_watchAd ? "TreasureChest/ChestButtons/X2Button" : "TreasureChest/ChestButtons/OpenButton");
             if (a_watchAd)
@@ -39,6 +44,8 @@ namespace Tests
             Play.Click("GlobalUICanvas/RewardScreen/CollectButton");
             Assert.Equal(coins, Storage.Coins);
             Assert.All(items, i => Assert.Equal(i.Value, Storage.CountInventoryItem(i.Key)));
+            Play.Click("MapCanvas/ProgressButton");
+            Assert.NotNull(Play.Find<ProgressController>());
             Play.NoExceptions();
         }
 

@@ -72,6 +72,28 @@ namespace Tests
         }
 
         [Fact]
+        public void PressesOnTheGamesButtonsAreNoTapsOnTheScene()
+        {
+            HiddenObjectGame game = startPortal();
+            Play.Tap(EMPTY_SPOT);
+            foreach (string ring in new[] { "RingFire", "RingWater", "RingEarth", "RingWind", "RingWater" })
+            {
+                Play.Click("GameCanvas/RingPanel/" + ring);
+            }
+            Play.Click("GlobalUICanvas/ItemDetail/Panel/CloseButton");
+            Play.Click("GameCanvas/PauseButton");
+            int clicks = Engine.Log.Count(l => l.StartsWith("Sound: click"));
+            Play.Click("GlobalUICanvas/PauseScreen/ContinueButton");
+            Play.Run(0.3f);
+            Assert.Equal(clicks + 1, Engine.Log.Count(l => l.StartsWith("Sound: click")));
+            Assert.Equal(0, Play.Field<int>(game, "_errorTouches"));
+            Assert.False(Scene.Inst.locked);
+
+            Play.Tap(EMPTY_SPOT);
+            Assert.Equal(1, Play.Field<int>(game, "_errorTouches"));
+        }
+
+        [Fact]
         public void HigherDifficultyPicksSmallerItems()
         {
             startPortal(0);

@@ -183,7 +183,8 @@ namespace UnityEngine
         /// <summary>
         /// Presses the UI object at a hierarchy path: its pointer-down handlers at the press, its
         /// Button's onClick at the release. The press also reaches Input, as a touch on a device
-        /// does. Returns false for an unknown path.
+        /// does; on a canvas whose GraphicRaycaster is disabled it reaches Input alone. Returns
+        /// false for an unknown path.
         /// </summary>
         public static bool Click(string a_path)
         {
@@ -191,6 +192,18 @@ namespace UnityEngine
             if (go == null || !go.activeInHierarchy)
             {
                 return false;
+            }
+            Transform canvas = go.transform;
+            while (canvas != null && canvas.GetComponent<GraphicRaycaster>() == null)
+            {
+                canvas = canvas._parent;
+            }
+            if (canvas != null && !canvas.GetComponent<GraphicRaycaster>().enabled)
+            {
+                Input.QueuePress(go.transform.position, false);
+                Frame();
+                Frame();
+                return true;
             }
             EventSystem.current.currentSelectedGameObject = go;
             Button button = go.GetComponent<Button>();

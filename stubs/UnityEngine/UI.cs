@@ -33,6 +33,12 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; } = new EventSystem();
         public GameObject currentSelectedGameObject { get; internal set; }
+
+        /// <summary>Whether the pointer's last press landed on a UI object that took it.</summary>
+        public bool IsPointerOverGameObject()
+        {
+            return Input.PressIsUI;
+        }
     }
 
     public class PointerEventData
@@ -119,6 +125,7 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
+    /// <summary>While it is disabled, presses on its canvas reach no UI object.</summary>
     public class GraphicRaycaster : MonoBehaviour
     {
     }
