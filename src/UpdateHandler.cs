@@ -68,6 +68,7 @@ public class UpdateHandler : MonoBehaviour
         switch (File.State)
         {
             case DownloadFile.FileState.DOWNLOAD_READY:
+                Progress[0] = 0;
                 DiskUtils.Unzip(File);
                 break;
             case DownloadFile.FileState.DECOMPRESS_READY:
@@ -102,12 +103,13 @@ public class UpdateHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// The cancel button, while a land downloads.
+    /// The cancel button, while a land downloads: the download stops and its file goes.
     /// </summary>
     public void Cancel()
     {
         if (File != null && File.State == DownloadFile.FileState.DOWNLOADING)
         {
+            Server.Cancel();
             stop(File.IsMandatory ? CancelHandler.CancelState.UserCancelBlock : CancelHandler.CancelState.UserCancelAllow);
         }
     }

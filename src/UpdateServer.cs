@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 /// <summary>
@@ -10,6 +11,9 @@ using System.Threading.Tasks;
 public class UpdateServer
 {
     private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+
+    private CancellationTokenSource _cancel;
+    private Task _download;
 
     /// <summary>
     /// The file's size; -1 when the server can't be reached, 0 when the file isn't there.
@@ -40,22 +44,25 @@ public class UpdateServer
 
     /// <summary>
     /// Downloads on a worker into the file's target, moving its State from DOWNLOADING to
-    /// DOWNLOAD_READY or DOWNLOAD_ERROR; the bytes received go to the update's Progress.
+    /// DOWNLOAD_READY or DOWNLOAD_ERROR; the bytes received go to the update's Progress. A cancelled
+    /// download leaves no file.
     /// </summary>
     public void Download(DownloadFile a_file)
     {
         a_file.State = DownloadFile.FileState.DOWNLOADING;
         int[] progress = UpdateHandler.Inst.Progress;
-        Task.Run(() =>
+        _cancel = new CancellationTokenSource();
+        CancellationToken cancel = _cancel.Token;
+        _download = Task.Run(() =>
         {
             try
             {
-                using (Stream source = _client.GetStreamAsync(a_file.URL).GetAwaiter().GetResult())
+                using (Stream source = _client.GetStreamAsync(a_file.URL, cancel).GetAwaiter().GetResult())
                 using (FileStream target = File.Create(a_file.TargetFile))
                 {
                     byte[] buffer = new byte[81920];
                     int read;
-                    while ((read = source.Read(buffer, 0, buffer.Length)) > 0)
+                    while ((read = source.ReadAsync(buffer, 0, buffer.Length, cancel).GetAwaiter().GetResult()) > 0)
                     {
                         target.Write(buffer, 0, read);
                         progress[0] += read;
@@ -66,7 +73,20 @@ public class UpdateServer
             catch (Exception)
             {
                 a_file.State = DownloadFile.FileState.DOWNLOAD_ERROR;
+                if (cancel.IsCancellationRequested)
+                {
+                    File.Delete(a_file.TargetFile);
+                }
             }
         });
+    }
+
+    /// <summary>
+    /// Stops the download and waits until its worker has closed and removed the file.
+    /// </summary>
+    public void Cancel()
+    {
+        _cancel.Cancel();
+        _download.Wait();
     }
 }

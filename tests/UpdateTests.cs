@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using Assets.SimpleLocalization.Scripts;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -67,6 +69,84 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A content server whose first download of land1.zip stalls after its first bytes until
+        /// a_stall is set; later downloads run at once.
+        /// </summary>
+        private static HttpListener serveStalling(ManualResetEventSlim a_stall, out string a_url)
+        {
+            byte[] zip = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "ContentServer", "land1.zip"));
+            a_url = "http://127.0.0.1:" + freePort() + "/";
+            HttpListener server = new HttpListener();
+            server.Prefixes.Add(a_url);
+            server.Start();
+            int downloads = 0;
+            Task.Run(() =>
+            {
+                while (server.IsListening)
+                {
+                    HttpListenerContext context = server.GetContext();
+                    Task.Run(() =>
+                    {
+                        try
+                        {
+                            HttpListenerResponse response = context.Response;
+                            if (context.Request.Url.AbsolutePath != "/land1.zip")
+                            {
+                                response.StatusCode = 404;
+                            }
+                            else if (context.Request.HttpMethod == "GET")
+                            {
+                                response.ContentLength64 = zip.Length;
+                                int start = Interlocked.Increment(ref downloads) == 1 ? 1000 : 0;
+                                response.OutputStream.Write(zip, 0, start);
+                                response.OutputStream.Flush();
+                                a_stall.Wait(start > 0 ? 20000 : 0);
+                                response.OutputStream.Write(zip, start, zip.Length - start);
+                            }
+                            else
+                            {
+                                response.ContentLength64 = zip.Length;
+                            }
+                            response.Close();
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    });
+                }
+            });
+            return server;
+        }
+
+        [Fact]
+        public void CancelStopsTheDownloadAndBackInstallsTheLand()
+        {
+            ManualResetEventSlim stall = new ManualResetEventSlim();
+            using (HttpListener server = serveStalling(stall, out string url))
+            {
+                try
+                {
+                    string data = Play.Start("update", url);
+                    Play.Until(() => UpdateHandler.Inst.Progress[0] > 0);
+                    Play.Click("UpdateCanvas/CancelButton");
+                    Assert.Equal(Translations.translate("update_cancel_UserCancelAllow"), Play.Find<CancelHandler>().Text.text);
+                    Assert.False(File.Exists(Path.Combine(data, "land1.zip")));
+
+                    Play.Click("UpdateCanvas/CancelPopup/BackButton");
+                    Play.Until(() => SceneManager.GetActiveScene().name == "map");
+                    Assert.True(File.Exists(Path.Combine(data, "land1", "scene19.txt")));
+                    Assert.False(File.Exists(Path.Combine(data, "land1.zip")));
+                    Play.NoExceptions();
+                }
+                finally
+                {
+                    stall.Set();
+                    server.Stop();
+                }
+            }
+        }
+
         [Fact]
         public void UnreachableServerOffersToPlayOn()
         {
@@ -93,6 +173,7 @@ namespace Tests
                     Play.Start("update", url);
                     Play.Until(() => Play.Find<CancelHandler>() != null);
                     Assert.Equal(DownloadFile.FileState.DECOMPRESS_ERROR, UpdateHandler.Inst.File.State);
+                    Assert.DoesNotContain("update_progress_", UpdateHandler.Inst.ProgressText.text);
                     Assert.Equal(1, Storage.setCount);
                 }
                 finally
