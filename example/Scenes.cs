@@ -460,19 +460,21 @@ namespace Example
             board.StepCounter = Text("StepCounter", canvas.transform, "", 400, 850);
             board.FionaPopup = Image("FionaPopup", canvas.transform, Placeholder("fiona")).gameObject.Add<FionaPopup>();
             Button("CloseButton", canvas.transform, "X", board.OnCloseFromUI, 480, 900);
-            // The targets' canvas lies in the world above the board, where the pieces fly to.
-            GameObject targets = Ui("TargetsCanvas", null, 0, 3.8f, 5.6f, 1);
+            // The targets' canvas lies in the world above the board, where the pieces fly to, at 100
+            // of its pixels a world unit.
+            GameObject targets = Ui("TargetsCanvas", null, 0, 3.8f, 560, 100);
+            targets.transform.localScale = new Vector3(0.01f, 0.01f, 1);
             targets.Add<Canvas>();
             board.Targets = new MonsterTarget[7];
             for (int i = 0; i < 7; i++)
             {
-                GameObject targetObject = Ui("Target" + i, targets.transform, -2.4f + i * 0.8f, 0, 0.7f, 0.7f);
+                GameObject targetObject = Ui("Target" + i, targets.transform, -240 + i * 80, 0, 70, 70);
                 MonsterTarget target = targetObject.Add<MonsterTarget>();
-                target.Image = Image("Image", targetObject.transform, null, 0, 0, 0.6f);
-                target.Collected = Text("Collected", targetObject.transform, "", 0, -0.4f);
+                target.Image = Image("Image", targetObject.transform, null, 0, 0, 60);
+                target.Collected = Text("Collected", targetObject.transform, "", 0, -40);
                 target.Chest = Placeholder("chest_small");
-                target.CoinValueShadow = Text("CoinValueShadow", targetObject.transform, "", 0.02f, 0.38f);
-                target.CoinValue = Text("CoinValue", targetObject.transform, "", 0, 0.4f);
+                target.CoinValueShadow = Text("CoinValueShadow", targetObject.transform, "", 2, 38);
+                target.CoinValue = Text("CoinValue", targetObject.transform, "", 0, 40);
                 board.Targets[i] = target;
             }
 

@@ -121,6 +121,13 @@ namespace Tests
             lay(logic);
             int left = logic.getPieceIdAt(0, 4);
             int right = logic.getPieceIdAt(1, 4);
+            // Taps just beside the row, right and left, select nothing.
+            Dictionary<int, MonsterController> pieces = Play.Field<Dictionary<int, MonsterController>>(board, "_pieces");
+            Vector3 first = pieces[left].transform.position;
+            float spacing = pieces[right].transform.position.x - first.x;
+            Play.Tap(pieces[logic.getPieceIdAt(WIDTH - 1, 4)].transform.position + new Vector3(spacing, 0, 0));
+            Play.Tap(first - new Vector3(spacing * 0.8f, 0, 0));
+            Assert.Null(Play.Field<MonsterController>(board, "_selectedGem1"));
             swap(board, 0, 4, 1, 4);
             Assert.Equal(left, logic.getPieceIdAt(0, 4));
             Assert.Equal(right, logic.getPieceIdAt(1, 4));
@@ -140,12 +147,14 @@ namespace Tests
             {
                 logic.changePieceItem(logic.getPieceIdAt(x, a_row), 5);
             }
-            logic.changePieceItem(logic.getPieceIdAt(2, a_row - 1), 5);
+            // The swapped piece completes the line and stays behind as the bomb.
+            int bomb = logic.getPieceIdAt(2, a_row - 1);
+            logic.changePieceItem(bomb, 5);
             swap(board, 2, a_row - 1, 2, a_row);
             // Refills may cascade under the bomb and move it down its column.
-            int cell = Enumerable.Range(0, WIDTH * HEIGHT).Single(i => logic.getItemAt(i % WIDTH, i / WIDTH) == Match3Logic.BOMBPIECE);
-            int column = cell % WIDTH;
-            int row = cell / WIDTH;
+            Assert.Equal(Match3Logic.BOMBPIECE, logic.getItemFor(bomb));
+            int column = logic.getPosFor(bomb, true).x;
+            int row = logic.getPosFor(bomb, true).y;
             Assert.Equal(2, column);
             Assert.True(row >= a_row);
             Assert.Equal("29", board.StepCounter.text);
@@ -153,7 +162,7 @@ namespace Tests
             List<int> cleared = Enumerable.Range(0, WIDTH).Select(x => logic.getPieceIdAt(x, row))
                 .Concat(Enumerable.Range(0, HEIGHT).Select(y => logic.getPieceIdAt(column, y))).ToList();
             Dictionary<int, MonsterController> pieces = Play.Field<Dictionary<int, MonsterController>>(board, "_pieces");
-            Play.Tap(pieces[logic.getPieceIdAt(column, row)].transform.position);
+            Play.Tap(pieces[bomb].transform.position);
             settle(board);
             Assert.All(cleared, id => Assert.Null(logic.getPosFor(id)));
             Assert.All(Enumerable.Range(0, WIDTH * HEIGHT), i => Assert.NotEqual(-1, logic.getPieceIdAt(i % WIDTH, i / WIDTH)));

@@ -552,8 +552,8 @@ namespace Match3
             Point t_Pos = new Point(0, 0);
             // Turns a touch into a grid cell measured from the background's left edge and top
             // edge. Row 0 is the top.
-            t_Pos.x = (int)((touchPos.x + BackgroundSpriteRenderer.size.x / 2) / _spacing);
-            t_Pos.y = -(int)((touchPos.y - (BackgroundSpriteRenderer.size.y / 2 + BackgroundSpriteRenderer.transform.position.y)) / _spacing);
+            t_Pos.x = Mathf.FloorToInt((touchPos.x + BackgroundSpriteRenderer.size.x / 2) / _spacing);
+            t_Pos.y = Mathf.FloorToInt(-(touchPos.y - (BackgroundSpriteRenderer.size.y / 2 + BackgroundSpriteRenderer.transform.position.y)) / _spacing);
             
             MonsterController t_Controller = GemAt(t_Pos);
             return t_Controller;

@@ -160,8 +160,7 @@ namespace Match3
         }
 
         /// <summary>
-        /// Only the result for the last column is returned, so drops in earlier columns alone do
-        /// not report a change.
+        /// Reports a change when a piece dropped in any column.
         /// </summary>
         private bool movePieces()
         {
@@ -169,7 +168,8 @@ namespace Match3
             movedPieces = new List<int>();
             for (int i = 0; i < _width; i++)
             {
-                changes = moveRowPieces(i);
+                if (moveRowPieces(i))
+                    changes = true;
             }
             // Reversed so pieces are reported in the opposite order from how they first moved.
             movedPieces.Reverse();
@@ -252,9 +252,7 @@ namespace Match3
                 if (_playField[i] == null)
                 {
                     changes = true;
-                    // Random.value can return 1.0; the index would then equal the list length and
-                    // be out of range.
-                    Piece p = new Piece(getNextId(), _itemsWeighted[(int)(UnityEngine.Random.value * _itemsWeighted.Count)], i, false);
+                    Piece p = new Piece(getNextId(), _itemsWeighted[UnityEngine.Random.Range(0, _itemsWeighted.Count)], i, false);
                     _playField[i] = p;
 
                     newPieces.Add(p.id);
@@ -522,13 +520,12 @@ namespace Match3
         }
 
         /// <summary>
-        /// Returns -1 for an out-of-range index or an empty cell; x is not checked on its own, so
-        /// an out-of-range x can wrap to a neighbouring row.
+        /// Returns -1 for a cell outside the board or an empty cell.
         /// </summary>
         public int getPieceIdAt(int a_x, int a_y)
         {
             int index = arrayIndex(a_x, a_y);
-            if (index < 0 || index >= _playField.Length)
+            if (a_x < 0 || a_x >= _width || index < 0 || index >= _playField.Length)
                 return -1;
 
             Piece p = _playField[index];
@@ -701,7 +698,7 @@ namespace Match3
                 // a_count removable pieces exist.
                 while (found == false)
                 {
-                    int randomIndex = (int)(UnityEngine.Random.value * _squareCount);
+                    int randomIndex = UnityEngine.Random.Range(0, _squareCount);
 					Piece p = _playField[randomIndex];
 					if (p != null && p.item != _bonusPieceId)
 					{

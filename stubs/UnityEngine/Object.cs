@@ -328,7 +328,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Positions compose by adding the parents' positions; rotation and scale do not carry down the
+    /// Positions compose through the parents' positions and scales; rotation does not carry down the
     /// tree.
     /// </summary>
     public class Transform : Component, IEnumerable
@@ -358,8 +358,21 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return _parent == null ? _localPosition : _parent.position + _localPosition; }
-            set { _localPosition = _parent == null ? value : value - _parent.position; }
+            get { return _parent == null ? _localPosition : _parent.position + scale(_localPosition, _parent.worldScale, false); }
+            set { _localPosition = _parent == null ? value : scale(value - _parent.position, _parent.worldScale, true); }
+        }
+
+        private Vector3 worldScale
+        {
+            get { return _parent == null ? _localScale : scale(_localScale, _parent.worldScale, false); }
+        }
+
+        /// <summary>Multiplies by a_scale, or divides by it (a zero scale gives 0).</summary>
+        private static Vector3 scale(Vector3 a_value, Vector3 a_scale, bool a_divide)
+        {
+            return a_divide
+                ? new Vector3(a_scale.x == 0 ? 0 : a_value.x / a_scale.x, a_scale.y == 0 ? 0 : a_value.y / a_scale.y, a_scale.z == 0 ? 0 : a_value.z / a_scale.z)
+                : new Vector3(a_value.x * a_scale.x, a_value.y * a_scale.y, a_value.z * a_scale.z);
         }
 
         public Vector3 localScale
