@@ -10,6 +10,12 @@ public class StartScreenController : MonoBehaviour
 
 		GameController.Init();
 
+		// The music starts with the game and loops on through every scene.
+		if (!SoundController.isSoundPlaying("music"))
+		{
+			SoundController.playSound("music", -1, SettingsScreen.StoredMusicVolume);
+		}
+
 		SceneManager.LoadScene("map");
 		
 	}

@@ -10,6 +10,7 @@ namespace Tests
         [Fact]
         public void SceneChangeWipesThroughTransitionAndUnloadsIt()
         {
+            SoundController.stopSound("music");
             Play.Start("start");
             Play.Run(0.1f);
             Assert.Equal("map", SceneManager.GetActiveScene().name);
@@ -25,6 +26,9 @@ namespace Tests
             Assert.Null(Play.Find<SceneController>());
             Assert.NotNull(Play.Find<DiggingGame>());
             Assert.True(Play.Logged("Sound: woosh"));
+            // The music started with the game and plays on through the scene change.
+            Assert.Single(Engine.Log, l => l.StartsWith("Sound: music"));
+            Assert.True(SoundController.isSoundPlaying("music"));
             Play.NoExceptions();
         }
     }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's player loop and scene management, with the calls a host program
 // uses to drive it: scenes are built by builders the host registers by name, frames are run on
 // request, and taps and UI presses are fed in as input. The renderer is not rebuilt: what is "on
-// screen" is listed from the active objects' sprites, images, texts and GUI labels.
+// screen" is listed from the active objects' sprites, images, texts, GUI labels and playing sounds.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -274,7 +274,9 @@ namespace UnityEngine
             return parent == null ? part : PathOf(parent.gameObject) + "/" + part;
         }
 
-        /// <summary>Each active object that shows something: its path, position, and what it shows.</summary>
+        /// <summary>
+        /// Each active object that shows something: its path, position, and what it shows or plays.
+        /// </summary>
         public static List<string> ScreenLines()
         {
             List<string> lines = new List<string>();
@@ -302,6 +304,10 @@ namespace UnityEngine
                     else if (component is Button)
                     {
                         shows.Add("button");
+                    }
+                    else if (component is AudioSource audio && audio.isPlaying)
+                    {
+                        shows.Add("plays " + audio.clip.name + " volume " + audio.volume.ToString("0.##", CultureInfo.InvariantCulture));
                     }
                 }
                 if (shows.Count > 0)
