@@ -189,11 +189,16 @@ namespace Example
             Go("FPS").Add<FPSDisplay>();
 
             MapController mapController = canvas.Add<MapController>();
-            mapController.PortalCoins = new GameObject[3];
-            for (int i = 0; i < 3; i++)
+            GameObject portals = Ui("Portals", canvas.transform, 0, 0, 1080, 1200);
+            mapController.Portals = new GameObject[Portal.PORTALS_PER_LAND];
+            mapController.PortalCoins = new GameObject[Portal.PORTALS_PER_LAND];
+            for (int i = 0; i < Portal.PORTALS_PER_LAND; i++)
             {
-                mapController.PortalCoins[i] = Image("PortalCoin", canvas.transform, Placeholder("portal_coin"), -300 + i * 300, 200, 60).gameObject.Inactive();
+                int scene = i;
+                mapController.Portals[i] = Button("Portal" + (i + 1), portals.transform, string.Empty, () => mapController.OnPortal(scene), -375 + i % 4 * 250, 600 - i / 4 * 150).gameObject;
+                mapController.PortalCoins[i] = Image("PortalCoin", mapController.Portals[i].transform, Placeholder("portal_coin"), 90, 40, 40).gameObject.Inactive();
             }
+            Button("DailyQuestButton", canvas.transform, Translations.translate("daily_quest_title"), mapController.OnDailyQuest, 0, -700);
 
             TopBar topBar = Ui("TopBar", canvas.transform, 0, 880, 1080, 120).Add<TopBar>();
             Image("CoinIcon", topBar.transform, Placeholder("coins"), 100, 0, 60);

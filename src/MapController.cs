@@ -1,17 +1,63 @@
+using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// The map: its own back-key behaviour and the coins lying at its portals.
+/// The map: an entry for each open portal of the current land, the daily quest, its own back-key
+/// behaviour and the coins lying at its portals.
 /// </summary>
 public class MapController : MonoBehaviour
 {
     public static MapController Inst;
 
+    /// <summary>
+    /// The current land's portals, one an entry, in order.
+    /// </summary>
+    public GameObject[] Portals;
     public GameObject[] PortalCoins;
 
     void Awake()
     {
         Inst = this;
+    }
+
+    void Start()
+    {
+        showPortals();
+    }
+
+    /// <summary>
+    /// Shows the portals up to the highest unlocked one, each labelled with its number as the player
+    /// counts it.
+    /// </summary>
+    internal void showPortals()
+    {
+        for (int i = 0; i < Portals.Length; i++)
+        {
+            Portals[i].GetComponentInChildren<TextMeshProUGUI>(true).text = Translations.translate("ho_intro_portal", Portal.RealPortalNumber(i).ToString());
+            Portals[i].SetActive(i <= Storage.getHighestUnlockedScene());
+        }
+    }
+
+    /// <summary>
+    /// A portal's entry: plays that portal.
+    /// </summary>
+    public void OnPortal(int a_scene)
+    {
+        play(a_scene);
+    }
+
+    /// <summary>
+    /// The daily quest's entry: the portal game plays a scene of another land.
+    /// </summary>
+    public void OnDailyQuest()
+    {
+        play(-2);
+    }
+
+    private void play(int a_scene)
+    {
+        CoreGameData.CurrentScene = a_scene;
+        Transition.LoadScene("portal");
     }
 
     /// <summary>

@@ -25,6 +25,15 @@ public class SceneController : MonoBehaviour
         GameController.Init();
         MapController.setBackButton();
         Shop.Init();
+        // The music comes back after a won portal faded it out.
+        SoundController.changeVolume("music", SettingsScreen.StoredMusicVolume, 1);
+        // A won daily quest (HiddenObjectGame leaves its marker) earns the daily-quest chest.
+        if (CoreGameData.LastGameWasWon && CoreGameData.CurrentScene == -2)
+        {
+            CoreGameData.LastGameWasWon = false;
+            rewardOnLoadMap = RewardParser.makeItemReward("treasure_chest");
+            TreasureChestReward.Type = TreasureChestReward.RewardType.DailyQuest;
+        }
         if (rewardOnLoadMap == "item:treasure_chest")
         {
             rewardOnLoadMap = string.Empty;
@@ -34,7 +43,8 @@ public class SceneController : MonoBehaviour
 
     /// <summary>
     /// Pays a reward string: coins and energy into Storage, an item into the inventory (or, while
-    /// the portal game takes items, to its listeners). a_animObject, if given, flies away and goes.
+    /// the portal game takes items, to its listeners), the rune stone into the next portal.
+    /// a_animObject, if given, flies away and goes.
     /// </summary>
     public static void ProcessReward(GameObject a_animObject, string a_reward)
     {
@@ -50,6 +60,13 @@ public class SceneController : MonoBehaviour
                 break;
             case "item":
                 CollectionItem item = ItemsAndCollections.getItem(parts[1]);
+                if (item.id == "rune_stone")
+                {
+                    // The rune stone is used up at once: it opens the next locked portal.
+                    Storage.unlockNextScene();
+                    MapController.Inst.showPortals();
+                    break;
+                }
                 if (CoreGameData.AddItem(item, a_animObject))
                 {
                     return;

@@ -172,10 +172,18 @@ public static class Storage
     public static void addScenePlay(int a_scene)
     {
         PlayerPrefs.SetInt("plays_" + CurrentLand + "_" + a_scene, getScenePlays(a_scene) + 1);
-        if (a_scene == getHighestUnlockedScene() && a_scene < Portal.PORTALS_PER_LAND - 1)
+        if (a_scene == getHighestUnlockedScene())
         {
-            PlayerPrefs.SetInt("unlocked_" + CurrentLand, a_scene + 1);
+            unlockNextScene();
         }
+    }
+
+    /// <summary>
+    /// Opens the next locked portal of the current land, if it has one.
+    /// </summary>
+    public static void unlockNextScene()
+    {
+        PlayerPrefs.SetInt("unlocked_" + CurrentLand, Mathf.Min(getHighestUnlockedScene() + 1, Portal.PORTALS_PER_LAND - 1));
     }
 
     public static int getStarsForPortal(int a_scene)

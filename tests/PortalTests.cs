@@ -1,3 +1,5 @@
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,6 +20,12 @@ namespace Tests
             CoreGameData.CurrentScene = 0;
             Play.Start(Example.Scenes.PORTAL, a_dataPath: data);
             return Play.Find<HiddenObjectGame>();
+        }
+
+        /// <summary>The volume of the one music that plays.</summary>
+        private static float musicVolume()
+        {
+            return Play.Find<SoundController>().gameObject.GetComponents<AudioSource>().Single(s => s.clip != null && s.clip.name == "music").volume;
         }
 
         private static void findAll()
@@ -46,8 +54,11 @@ namespace Tests
             LevelEndScreenController levelEnd = Play.Find<LevelEndScreenController>();
             Assert.NotNull(levelEnd);
             Assert.True(Storage.Coins > coins);
+            Assert.Equal(0, musicVolume());
             Play.Click("GlobalUICanvas/LevelEndScreen/ContinueButton");
             Assert.Equal("map", SceneManager.GetActiveScene().name);
+            Play.Run(1.1f);
+            Assert.Equal(SettingsScreen.StoredMusicVolume, musicVolume());
             Play.NoExceptions();
         }
 
@@ -124,12 +135,37 @@ namespace Tests
         }
 
         [Fact]
-        public void DailyQuestRecordsNoPlay()
+        public void MapEntryPlaysThatPortalAndAWinOpensTheNext()
+        {
+            Play.Start("start", a_dataPath: Play.Installed());
+            Play.Run(0.1f);
+            Assert.False(Engine.FindPath("MapCanvas/Portals/Portal2").activeSelf);
+            Play.Click("MapCanvas/Portals/Portal1");
+            Play.Run(2);
+            Assert.Equal("Portal 1", HiddenObjectGame.Inst.Intro.PortalText.text);
+            Play.Tap(EMPTY_SPOT);
+            findAll();
+            Play.Run(4.5f);
+            Play.Click("GlobalUICanvas/LevelEndScreen/ContinueButton");
+            Play.Run(0.1f);
+
+            Play.Click("MapCanvas/Portals/Portal2");
+            Play.Run(2);
+            Assert.Equal(1, CoreGameData.CurrentScene);
+            Assert.Equal("Portal 2", HiddenObjectGame.Inst.Intro.PortalText.text);
+            Play.NoExceptions();
+        }
+
+        [Fact]
+        public void DailyQuestPlaysAnotherLandRecordsNoPlayAndAWinBringsItsChest()
         {
             string data = Play.Installed();
+            ZipFile.ExtractToDirectory(Path.Combine(System.AppContext.BaseDirectory, "ContentServer", "land1.zip"), data);
             Play.Start("start", a_dataPath: data);
-            CoreGameData.CurrentScene = -2;
-            Play.Start(Example.Scenes.PORTAL, a_dataPath: data);
+            Play.Run(0.1f);
+            Play.Click("MapCanvas/DailyQuestButton");
+            Play.Run(2);
+            Assert.StartsWith("land1_", Scene.Inst.Background.texture.name);
             int scene = CoreGameData.CurrentScene;
             Play.Tap(EMPTY_SPOT);
             findAll();
@@ -138,7 +174,12 @@ namespace Tests
             Assert.Equal(0, Storage.getScenePlays(scene));
             Assert.False(CoreGameData.StarAdded);
             Assert.True(Play.Logged("win_daily_quest_portal"));
-            CoreGameData.CurrentScene = -1;
+            Play.Run(4.5f);
+            Play.Click("GlobalUICanvas/LevelEndScreen/ContinueButton");
+            Play.Run(0.1f);
+            Assert.NotNull(Play.Find<TreasureChestReward>());
+            Assert.Equal(TreasureChestReward.RewardType.DailyQuest, TreasureChestReward.Type);
+            Play.NoExceptions();
         }
     }
 }

@@ -109,6 +109,21 @@ namespace Tests
         }
 
         [Fact]
+        public void RuneStoneBoughtAsARewardOpensTheNextPortalWhenCollected()
+        {
+            openShop("tab_items");
+            Storage.Coins = 200;
+            Play.Click("MapCanvas/Shop/Store/tab_items");
+            Play.Click(entryOf("rune_stone") + "/BuyButton");
+            Play.Click("GlobalUICanvas/RewardScreen/CollectButton");
+            Assert.Equal(0, Storage.Coins);
+            Assert.Equal(1, Storage.getHighestUnlockedScene());
+            Assert.True(Engine.FindPath("MapCanvas/Portals/Portal2").activeSelf);
+            Assert.Equal(0, Storage.CountInventoryItem("rune_stone"));
+            Play.NoExceptions();
+        }
+
+        [Fact]
         public void MissionItemsShowOnlyWhenHeld()
         {
             openShop("tab_items");
