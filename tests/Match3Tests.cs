@@ -203,6 +203,8 @@ namespace Tests
                 }
             }
             Assert.Equal(coins + 20 + 20 + 20 + 50 + 100 + 200, Storage.Coins);
+            // A done target's prize rises 8 canvas pixels, staying in its place above the board.
+            Assert.Equal(board.Targets[0].transform.position.y + 0.08f, board.Targets[0].Image.transform.position.y, 3);
             lastMove(board);
             Assert.NotNull(Play.Find<GameOver>());
             Assert.True(Play.Logged("match3_gameover {reason=game_over, chest=True, coins=410, retries=0}"));
