@@ -31,19 +31,21 @@ public class MapController : MonoBehaviour
     /// </summary>
     internal void showPortals()
     {
+        int highest = Storage.getHighestUnlockedScene();
         for (int i = 0; i < Portals.Length; i++)
         {
             Portals[i].GetComponentInChildren<TextMeshProUGUI>(true).text = Translations.translate("ho_intro_portal", Portal.RealPortalNumber(i).ToString());
-            Portals[i].SetActive(i <= Storage.getHighestUnlockedScene());
+            Portals[i].SetActive(i <= highest);
         }
     }
 
     /// <summary>
-    /// A portal's entry: plays that portal.
+    /// A portal's entry: the portal game plays that scene (or a quest's marker).
     /// </summary>
     public void OnPortal(int a_scene)
     {
-        play(a_scene);
+        CoreGameData.CurrentScene = a_scene;
+        Transition.LoadScene("portal");
     }
 
     /// <summary>
@@ -51,13 +53,7 @@ public class MapController : MonoBehaviour
     /// </summary>
     public void OnDailyQuest()
     {
-        play(-2);
-    }
-
-    private void play(int a_scene)
-    {
-        CoreGameData.CurrentScene = a_scene;
-        Transition.LoadScene("portal");
+        OnPortal(-2);
     }
 
     /// <summary>

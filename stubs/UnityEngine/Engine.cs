@@ -174,8 +174,13 @@ namespace UnityEngine
         /// <summary>A press and release at a world point of the main camera.</summary>
         public static void Tap(float a_x, float a_y)
         {
-            Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(a_x, a_y, 0));
-            Input.QueuePress(screen, false);
+            press(Camera.main.WorldToScreenPoint(new Vector3(a_x, a_y, 0)));
+        }
+
+        /// <summary>A press and release at a screen point that no UI object takes.</summary>
+        private static void press(Vector3 a_screen)
+        {
+            Input.QueuePress(a_screen, false);
             Frame();
             Frame();
         }
@@ -200,9 +205,7 @@ namespace UnityEngine
             }
             if (canvas != null && !canvas.GetComponent<GraphicRaycaster>().enabled)
             {
-                Input.QueuePress(go.transform.position, false);
-                Frame();
-                Frame();
+                press(go.transform.position);
                 return true;
             }
             EventSystem.current.currentSelectedGameObject = go;
