@@ -33,6 +33,8 @@ public class ProgressController : MonoBehaviour
 
     public void Init()
     {
+        _totalToBeDone = 0;
+        _totalDone = 0;
         WriteValue(ThisLandPortals, 20, Storage.getHighestUnlockedScene() + 1);
         WriteValue(ThisLandItems, ItemsAndCollections.getCollectionItemsCount(false), ItemsAndCollections.getCollectionItemsCount(true));
         WriteValue(ThisLandQuests, Missions.getLandMissions().Count, Missions.getCompletedMissions().Count);

@@ -247,7 +247,7 @@ public class ShopController : MonoBehaviour {
                 .SetEase(Ease.InOutExpo);
                 // Deactivation waits for the 0.5 s slide so the close animation is visible.
                 DOVirtual.DelayedCall(0.5f, () => {
-                    gameObject.SetActive(false);
+                    if (!isPanelOpen) gameObject.SetActive(false);
                 });
             }
 

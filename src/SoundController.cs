@@ -317,7 +317,7 @@ public class PlayingAudio
       audioSource.Play();
       if (a_fadeInSeconds != 0)
       {
-        _targetVolume = audioSource.volume;
+        _targetVolume = _groupVolumeFactor == 0 ? 0 : audioSource.volume / _groupVolumeFactor;
         _startVolume = audioSource.volume = 0;
         _isFading = true;
         _fadeTime = 0;

@@ -30,8 +30,8 @@ public class Clip
 
   public Clip(AudioClip a_audioClip, string a_groups, string a_name, float a_volume)
   {
-    _audioClip = a_audioClip;
     this.name = a_name;
+    audioClip = a_audioClip;
     this.groups = a_groups;
     this.volume = a_volume;
   }

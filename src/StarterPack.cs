@@ -70,7 +70,7 @@ public class StarterPack : MonoBehaviour
 		}
 
 
-		File.WriteAllBytes(targetPath, www.bytes);
+		if (string.IsNullOrEmpty(www.error)) File.WriteAllBytes(targetPath, www.bytes);
 		
 		if (!string.IsNullOrEmpty(www.error)) {
 			targetPath = "error";

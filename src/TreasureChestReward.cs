@@ -50,7 +50,15 @@ public class TreasureChestReward : MonoBehaviour {
     /// </summary>
     void OnEnable() {
         _state = State.WaitingForButtons;
-
+        ExtraRewardGranted = false;
+        OpenButton.SetActive(true);
+        X2Reward.SetActive(true);
+        // The swing, shakes and bobbing of an earlier opening stop before they start again.
+        foreach (SpriteRenderer icon in RewardIcons) {
+            icon.gameObject.SetActive(true);
+            icon.transform.DOKill();
+        }
+        Chest.transform.DOKill();
         Vector3 endV = Chest.transform.eulerAngles;
         // The chest idles by swinging between -75 and -105 degrees on Y forever; the yoyo loop
         // never ends on its own.
@@ -138,8 +146,8 @@ public class TreasureChestReward : MonoBehaviour {
 
         var rewardParser = GameObject.Find("RewardParser").GetComponent<RewardParser>();
 
-        // _rewards is never cleared here, so re-enabling the same object would append six more;
-        // the icons would still come from indices 0-5.
+        // A new list each time, so a reopened chest rolls six prizes afresh.
+        _rewards = new List<string>();
         for (int i = 0; i < 6; ++i) {
             _rewards.Add(rewards[Random.Range(0, rewards.Count)]);
             RewardIcons[i].sprite = rewardParser.GetSpriteForReward(_rewards[i]);
@@ -216,9 +224,9 @@ public class TreasureChestReward : MonoBehaviour {
     }
 
     void Update() {
-        // Any touch counts, not only a new touch, so a held finger can advance BeforeOpen and then
-        // RewardReady on separate frames.
-        if(Input.touchCount > 0 || Input.GetMouseButtonDown(0)) {
+        // Only a new touch counts, so a finger still held from the opening tap does not close the
+        // prizes unseen.
+        if((Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began) || Input.GetMouseButtonDown(0)) {
             switch(_state) {
                 case State.RewardReady:
                     if(!ExtraRewardGranted) {

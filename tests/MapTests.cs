@@ -78,6 +78,11 @@ namespace Tests
             Play.Click("GlobalUICanvas/BackKey");
             Play.Run(0.5f);
             Assert.Null(Play.Find<ProgressController>());
+
+            // Reopened, the bar counts afresh.
+            Storage.addScenePlay(2);
+            Play.Click("MapCanvas/ProgressButton");
+            Assert.Equal((done + 1 + 0.33f) / all, Play.Find<ProgressController>().TotalCompleteBar.fillAmount, 4);
         }
     }
 }

@@ -128,7 +128,11 @@ namespace Tests
             Play.Tap(pieces[logic.getPieceIdAt(WIDTH - 1, 4)].transform.position + new Vector3(spacing, 0, 0));
             Play.Tap(first - new Vector3(spacing * 0.8f, 0, 0));
             Assert.Null(Play.Field<MonsterController>(board, "_selectedGem1"));
-            swap(board, 0, 4, 1, 4);
+            // A tap while the two pieces swap starts nothing.
+            Play.Tap(first);
+            Play.Tap(pieces[right].transform.position);
+            Play.Tap(pieces[logic.getPieceIdAt(2, 4)].transform.position);
+            settle(board);
             Assert.Equal(left, logic.getPieceIdAt(0, 4));
             Assert.Equal(right, logic.getPieceIdAt(1, 4));
             Assert.Equal("29", board.StepCounter.text);

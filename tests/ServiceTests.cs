@@ -46,6 +46,10 @@ namespace Tests
             {
                 SoundController.playSound("bell");
                 Assert.Contains("Sound: bell (muted) volume 0.5", Engine.Log);
+                // A fade-in rises to the clip's volume times the group's, once.
+                SoundController.playSound("music", 1, -1, 0.5f);
+                Play.Run(0.6f);
+                Assert.Contains(Engine.ScreenLines(), l => l.EndsWith("plays music volume 0.5"));
             }
             finally
             {

@@ -463,8 +463,9 @@ namespace Match3
 
         private void gemTapped(MonsterController a_gem)
         {
+            // A tap counts only while no piece is moving, so no swap or bomb starts mid-sequence.
             if (a_gem != null &&
-                !a_gem.IsBusy)
+                !a_gem.IsBusy && BusyCounter == 0)
             {
                 // A tapped bomb explodes right away and costs a move, without being selected.
                 if (_logic.getItemFor(a_gem.ID) == 7)

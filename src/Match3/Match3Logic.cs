@@ -355,9 +355,9 @@ namespace Match3
                     if (item == this._bonusPieceId)
                     {
                         // The cell one row down is width indices further; a bonus piece on the
-                        // bottom row would index past the array end.
+                        // bottom row has none.
                         int arrayIndex = i + this._width;
-                        p = _playField[arrayIndex];
+                        p = arrayIndex < _squareCount ? _playField[arrayIndex] : null;
                         if (p != null)
                         {
                             return p.id;
@@ -619,7 +619,7 @@ namespace Match3
                 if (p != null && p.id == a_id)
                     return p.playFieldIndex;
             }
-            return -1;
+            throw new ArgumentException("No piece " + a_id + " on the board");
         }
 
         /// <summary>

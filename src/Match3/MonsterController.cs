@@ -57,7 +57,7 @@ namespace Match3
 
 			IsSelected = true;
 			spriteRenderer.sprite = _itemSprite.selected;
-			_shakeTween = transform.DOShakePosition(0.5f, 0.05f, 10, 90, false, true);
+			_shakeTween = spriteRenderer.transform.DOShakePosition(0.5f, 0.05f, 10, 90, false, true);
 		}
 
 		public void Deselect () {
@@ -162,6 +162,7 @@ namespace Match3
 				Fuse.gameObject.SetActive(false);
 				DOVirtual.DelayedCall (a_disposeTimeOut, fly);
 			} else if (a_force) {
+				setReady ();
 				Remove2 ();
 			} else {
 				DOVirtual.DelayedCall (a_disposeTimeOut, fly);
