@@ -70,10 +70,10 @@ public class StarterPack : MonoBehaviour
 		}
 
 
-		if (string.IsNullOrEmpty(www.error)) File.WriteAllBytes(targetPath, www.bytes);
-		
 		if (!string.IsNullOrEmpty(www.error)) {
 			targetPath = "error";
+		} else {
+			File.WriteAllBytes(targetPath, www.bytes);
 		}
 
 
