@@ -34,7 +34,7 @@ namespace Match3
         /// </summary>
         internal static int BusyCounter;
         /// <summary>
-        /// Index of the chest target, which matches hasTreasure reading Targets[6].
+        /// Index of the chest target, which hasTreasure reads.
         /// </summary>
         public const int KEYPIECE = 6;
 
@@ -70,7 +70,7 @@ namespace Match3
         private Match3Logic _logic;
         /// <summary>
         /// Spawn weights by item id. Ids 3 to 5 start disabled and are enabled one at a time by
-        /// addItemWeight. The last entry (7, the bomb) is never raised there.
+        /// addItemWeight. The last entry (Match3Logic.BOMBPIECE) is never raised there.
         /// </summary>
         private int[] _itemWeights = new int[] {5, 5, 5, 0, 0, 0, 1, 0 };
         /// <summary>
@@ -92,7 +92,7 @@ namespace Match3
             // Forced to 60 for smoother tweens; ExitGame restores the saved value.
             Application.targetFrameRate = 60;
             Inst = this;
-            string[] p = new string[] {"" + 25 };
+            string[] p = new string[] {"" + MonsterTarget.keys_needed };
             Description.text = Translations.translate("match3_description", p);
             CoreGameData.CurrentScene = -5;
             initTargets();
@@ -160,14 +160,12 @@ namespace Match3
 
         public void OnCloseFromUI()
         {
-            string trackCode = "user_cancel";
-            GameOver.Init(hasTreasure, ExitGame, trackCode, _retriesUsed);
+            GameOver.Init(hasTreasure, ExitGame, "user_cancel", _retriesUsed);
         }
 
         public void OnCloseRetryPopup()
         {
-            string trackCode = "game_over";
-            GameOver.Init(hasTreasure, ExitGame, trackCode, _retriesUsed);
+            GameOver.Init(hasTreasure, ExitGame, "game_over", _retriesUsed);
         }
 
         /// <summary>
@@ -240,9 +238,9 @@ namespace Match3
         }
 
         /// <summary>
-        /// A combo of four or more leaves one piece behind as a bomb (item 7). The swapped piece is
-        /// preferred, otherwise the first id in the combo not already picked. All other pieces
-        /// animate out in a staggered order.
+        /// A combo of four or more leaves one piece behind as a bomb (Match3Logic.BOMBPIECE). The
+        /// swapped piece is preferred, otherwise the first id in the combo not already picked. All
+        /// other pieces animate out in a staggered order.
         /// </summary>
         private void removeCombos()
         {
@@ -276,31 +274,31 @@ namespace Match3
                 }
                 else 
                 {
-                    foreach (int a_id in combo)
+                    foreach (int id in combo)
                     {
-                        if (prizeCombos.IndexOf(a_id) == -1)
+                        if (prizeCombos.IndexOf(id) == -1)
                         {
-                            prizeCombos.Add(a_id);
+                            prizeCombos.Add(id);
                             break;
                         }
                     }
                 }
             }
-            int a_originalScore = 1;
-            bool setiAanetit = false;
+            int comboScore = 1;
+            bool scoreGiven = false;
             foreach (List<int> combo in combos)
             {
-                setiAanetit = false;
+                scoreGiven = false;
                 _timeSinceLastCombo = 0;
                 float timeBetweenRemovals = 0.1f;
                 float delayTemp = delay;
                 delay += 0.1f;
-                foreach(int a_id in combo)
+                foreach(int id in combo)
                 {
-                    MonsterController pieceToBeRemoved = getPiece(a_id);
+                    MonsterController pieceToBeRemoved = getPiece(id);
                     if (pieceToBeRemoved != null)
                     {
-                        if (prizeCombos.IndexOf(a_id) == -1)
+                        if (prizeCombos.IndexOf(id) == -1)
                         {
                             if (pieceToBeRemoved == _selectedGem1 ||
                                 pieceToBeRemoved == _selectedGem2)
@@ -313,19 +311,19 @@ namespace Match3
                             }
                             // Only the first piece of each combo carries a score, which rises 1,
                             // 2, 3 across combos.
-                            if (!setiAanetit)
+                            if (!scoreGiven)
                             {
-                                pieceToBeRemoved.Remove(delayTemp, false, a_originalScore);
-                                a_originalScore++;
-                                setiAanetit = true;
+                                pieceToBeRemoved.Remove(delayTemp, false, comboScore);
+                                comboScore++;
+                                scoreGiven = true;
                             }
                             else pieceToBeRemoved.Remove(delayTemp, false, 0);
                             delayTemp += timeBetweenRemovals;
                         }
-                        else if (prizeCombos.IndexOf(a_id) != -1)
+                        else if (prizeCombos.IndexOf(id) != -1)
                         {
-                            pieceToBeRemoved.ChangeToBomb(7);
-                            _logic.changePieceItem(pieceToBeRemoved.ID, 7);
+                            pieceToBeRemoved.ChangeToBomb(Match3Logic.BOMBPIECE);
+                            _logic.changePieceItem(pieceToBeRemoved.ID, Match3Logic.BOMBPIECE);
                             deselectAllPieces();
                             _isSwapMade = false;
                         }
@@ -371,12 +369,12 @@ namespace Match3
         
         private void movePieces()
         {
-            foreach (int a_id in _logic.movedPieces)
+            foreach (int id in _logic.movedPieces)
             {
-                MonsterController piece = getPiece(a_id);
+                MonsterController piece = getPiece(id);
                 if (piece != null)
                 {
-                    Point pos = _logic.getPosFor(a_id);
+                    Point pos = _logic.getPosFor(id);
                     // Pieces ending in row _rows - 1 are flagged as falling.
                     bool falling = pos.y == _rows - 1;
                     Vector2 position = playfieldPositionToWorldPosition(pos);
@@ -384,7 +382,7 @@ namespace Match3
                 }
                 else
                 {
-                    Debug.Log("movePieces, piece" + a_id + "not found");
+                    Debug.Log("movePieces, piece" + id + "not found");
                 }
             }
         }
@@ -468,7 +466,7 @@ namespace Match3
                 !a_gem.IsBusy && BusyCounter == 0)
             {
                 // A tapped bomb explodes right away and costs a move, without being selected.
-                if (_logic.getItemFor(a_gem.ID) == 7)
+                if (_logic.getItemFor(a_gem.ID) == Match3Logic.BOMBPIECE)
                 {
                     explodeBomb(a_gem.ID);
                     stepCounter--;
@@ -505,8 +503,7 @@ namespace Match3
         private void explodeBomb(int a_id)
         {
             _timeSinceLastCombo = 0;
-            _logic.bomb(a_id, 7);
-            int count = _logic.deletePieces.Count;
+            _logic.bomb(a_id, Match3Logic.BOMBPIECE);
             removeDeleted(a_id);
             if (_logic.explodingBombs.Count == 0)
             {
@@ -527,9 +524,9 @@ namespace Match3
             float delay = 0.3f;
             while (_logic.deletePieces.Count > 0)
             {
-                int a_id = _logic.deletePieces[0];
+                int id = _logic.deletePieces[0];
                 _logic.deletePieces.RemoveAt(0);
-                MonsterController pieceToRemove = getPiece(a_id);
+                MonsterController pieceToRemove = getPiece(id);
                 if (pieceToRemove != null)
                 {
                     // The bomb itself disappears at once; the others follow after the delay.
@@ -556,8 +553,7 @@ namespace Match3
             t_Pos.x = Mathf.FloorToInt((touchPos.x + BackgroundSpriteRenderer.size.x / 2) / _spacing);
             t_Pos.y = Mathf.FloorToInt(-(touchPos.y - (BackgroundSpriteRenderer.size.y / 2 + BackgroundSpriteRenderer.transform.position.y)) / _spacing);
             
-            MonsterController t_Controller = GemAt(t_Pos);
-            return t_Controller;
+            return GemAt(t_Pos);
         }
 
         private void initLogic() 
@@ -574,19 +570,19 @@ namespace Match3
         {
             Point t_Pos;
             float t_Delay = 0.0f;
-            int a_topRow = _rows;
-            foreach (int a_id in _logic.newPieces)
+            int topRow = _rows;
+            foreach (int id in _logic.newPieces)
             {
-                int x = _logic.getPosFor(a_id).y;
-                if (x < a_topRow)
+                int row = _logic.getPosFor(id).y;
+                if (row < topRow)
                 {
-                    a_topRow = x;
+                    topRow = row;
                 }
             }
-            foreach (int a_id in _logic.newPieces)
+            foreach (int id in _logic.newPieces)
             {
-                t_Pos = _logic.getPosFor(a_id);
-                int item = _logic.getItemFor(a_id);
+                t_Pos = _logic.getPosFor(id);
+                int item = _logic.getItemFor(id);
                 Vector2 pos = playfieldPositionToWorldPosition(t_Pos);
                 float x = pos.x;
                 float y1 = pos.y;
@@ -594,11 +590,11 @@ namespace Match3
                 if (a_falling)
                 {
                     //position where setfall
-                    y2 = (_rows / 2 + 1 + (t_Pos.y - a_topRow)) * _spacing;
+                    y2 = (_rows / 2 + 1 + (t_Pos.y - topRow)) * _spacing;
                 }
                 MonsterController t_NewController = addPiece();
-                t_NewController.ID = a_id;
-                _pieces[a_id] = t_NewController;
+                t_NewController.ID = id;
+                _pieces[id] = t_NewController;
                 //the x and y are passed to the piece and it's set according to them
                 t_NewController.Init(t_Delay, x, y1, y2, item, MonsterSprites[item]);
                 // Tiny random stagger so new pieces do not land in exact lockstep.
@@ -640,8 +636,7 @@ namespace Match3
         private MonsterController addPiece()
         {
             GameObject t_Go = Instantiate(GemPrefab, transform);
-            MonsterController t_Controller = t_Go.GetComponent<MonsterController>();
-            return t_Controller;
+            return t_Go.GetComponent<MonsterController>();
         }
 
         private MonsterController GemAt(Point a_pos)
@@ -673,8 +668,6 @@ namespace Match3
 
         private void calcRowsValue()
         {
-            float aspect = (float)Screen.width / (float)Screen.height;
-
             // Whole rows of TILE_SIZE that fit, e.g. a height of 7.0 gives 10 rows.
             _rows = Mathf.FloorToInt(_availableSpace.height / TILE_SIZE);
         }
@@ -696,8 +689,8 @@ namespace Match3
 
         private void setupUI()
         {
-            // Eight matches _columns, so spacing equals TILE_SIZE.
-            _spacing = BackgroundSpriteRenderer.size.x / 8f;
+            // The background is _columns tiles wide, so spacing equals TILE_SIZE.
+            _spacing = BackgroundSpriteRenderer.size.x / _columns;
             _offset = -BackgroundSpriteRenderer.size.x / 2 + _spacing / 2;
         }
 
@@ -718,9 +711,9 @@ namespace Match3
         {
             get 
             {
-                foreach (MonsterTarget a in Targets)
+                foreach (MonsterTarget target in Targets)
                 {
-                    if (!a.IsDone)
+                    if (!target.IsDone)
                     {
                         return false;
                     }
@@ -733,7 +726,7 @@ namespace Match3
         {
             get 
             {
-                return Targets[6].IsDone;
+                return Targets[KEYPIECE].IsDone;
             }
         }
 

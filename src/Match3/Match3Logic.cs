@@ -38,7 +38,7 @@ namespace Match3
         /// The bonus piece shares its item value with BOMBPIECE, so checks for one also match the
         /// other.
         /// </summary>
-        private int _bonusPieceId = 7;
+        private int _bonusPieceId = BOMBPIECE;
         private bool _useBonusPiece = true;
 
 
@@ -107,29 +107,29 @@ namespace Match3
         /// </summary>
         private void init()
         {
-            bool neverBefore = true;
-            while (neverBefore == true)
+            bool changes = true;
+            while (changes == true)
             {
-                neverBefore = false;
+                changes = false;
                 newPieces = new List<int>();
                 combos = new List<List<int>>();
 
                 if (fillEmptySpaces())
                 {
-                    neverBefore = true;
+                    changes = true;
                 }
                 lookForCombos();
                 if (clearCombos())
                 {
-                    neverBefore = true;
+                    changes = true;
                 }
                 if (movePieces())
                 {
-                    neverBefore = true;
+                    changes = true;
                 }
                 if (fillEmptySpaces())
                 {
-                    neverBefore = true;
+                    changes = true;
                 }
 
                 if (noMoreMoves())
@@ -137,7 +137,7 @@ namespace Match3
                     // With no possible moves, ten random pieces are removed and the loop runs
                     // again so the refill can create a move.
                     removeRandomPieces(10);
-                    neverBefore = true;
+                    changes = true;
                 }
             }
 
@@ -155,8 +155,7 @@ namespace Match3
 
         public bool noMoreMoves()
         {
-            List<int> lookForMoves = possibleMoves(true);
-            return lookForMoves.Count == 0;
+            return possibleMoves(true).Count == 0;
         }
 
         /// <summary>
@@ -168,7 +167,7 @@ namespace Match3
             movedPieces = new List<int>();
             for (int i = 0; i < _width; i++)
             {
-                if (moveRowPieces(i))
+                if (moveColumnPieces(i))
                     changes = true;
             }
             // Reversed so pieces are reported in the opposite order from how they first moved.
@@ -180,7 +179,7 @@ namespace Match3
         /// Shifts pieces down one row at a time and repeats until none can fall, so a piece above a
         /// gap several rows deep lands at the bottom.
         /// </summary>
-        private bool moveRowPieces(int a_column)
+        private bool moveColumnPieces(int a_column)
         {
             bool changes = false;
             bool pieceMoved = true;
@@ -292,8 +291,7 @@ namespace Match3
                     Piece p = _playField[i];
                     if (p != null)
                     {
-                        int item = p.item;
-                        if (item == _bonusPieceId)
+                        if (p.item == _bonusPieceId)
                         {
                             List<int> combo = new List<int>();
                             combo.Add(p.id);
@@ -350,9 +348,7 @@ namespace Match3
                 Piece p = _playField[i];
                 if (p != null)
                 {
-         
-                    int item = p.item;
-                    if (item == this._bonusPieceId)
+                    if (p.item == this._bonusPieceId)
                     {
                         // The cell one row down is width indices further; a bonus piece on the
                         // bottom row has none.
@@ -545,11 +541,9 @@ namespace Match3
                 Piece p = _playField[i];
                 if (p != null)
                 {
-                    int item = p.item;
-                    if (item == this._bonusPieceId)
+                    if (p.item == this._bonusPieceId)
                     {
-                        int row = i / this._width;
-                        return row;
+                        return i / this._width;
                     }
                 }
             }
@@ -585,8 +579,8 @@ namespace Match3
             int arrayIndex2;
             try
             {
-                arrayIndex1 = getarrayIndex(a_id1);
-                arrayIndex2 = getarrayIndex(a_id2);
+                arrayIndex1 = getArrayIndex(a_id1);
+                arrayIndex2 = getArrayIndex(a_id2);
             }
             catch (Exception)
             {
@@ -612,7 +606,7 @@ namespace Match3
             return false;
         }
 
-        private int getarrayIndex(int a_id)
+        private int getArrayIndex(int a_id)
         {
             foreach (Piece p in _playField)
             {
@@ -652,19 +646,19 @@ namespace Match3
             // Both pieces are replaced with new copies that hold the new indices.
             p1 = p1.clone();
             p2 = p2.clone();
-            int p2ok = p2.playFieldIndex;
-            int p1ok = p1.playFieldIndex;
-            _playField[p2ok] = null;
-            _playField[p1ok] = null;
-            _playField[p2ok] = p1;
-            _playField[p1ok] = p2;
-            p1.playFieldIndex = p2ok;
-            p2.playFieldIndex = p1ok;
+            int index2 = p2.playFieldIndex;
+            int index1 = p1.playFieldIndex;
+            _playField[index2] = null;
+            _playField[index1] = null;
+            _playField[index2] = p1;
+            _playField[index1] = p2;
+            p1.playFieldIndex = index2;
+            p2.playFieldIndex = index1;
         }
         /// <summary>
         /// Same as swapPlaces but works on grid indices, for testing moves without looking up ids.
         /// </summary>
-        private void swapPlaces2(int a_index1, int a_index2)
+        private void swapPlacesAt(int a_index1, int a_index2)
         {
             Piece p1 = _playField[a_index1];
             Piece p2 = _playField[a_index2];
@@ -675,14 +669,14 @@ namespace Match3
 
             p1 = p1.clone();
             p2 = p2.clone();
-            int p2ok = p2.playFieldIndex;
-            int p1ok = p1.playFieldIndex;
-            _playField[p2ok] = null;
-            _playField[p1ok] = null;
-            _playField[p2ok] = p1;
-            _playField[p1ok] = p2;
-            p1.playFieldIndex = p2ok;
-            p2.playFieldIndex = p1ok;
+            int index2 = p2.playFieldIndex;
+            int index1 = p1.playFieldIndex;
+            _playField[index2] = null;
+            _playField[index1] = null;
+            _playField[index2] = p1;
+            _playField[index1] = p2;
+            p1.playFieldIndex = index2;
+            p2.playFieldIndex = index1;
         }
 
         /// <summary>
@@ -763,9 +757,9 @@ namespace Match3
                 }
                 // Swaps, searches and swaps back, so the board is unchanged but combos holds the
                 // result.
-                swapPlaces2(i, i + 1);
+                swapPlacesAt(i, i + 1);
                 lookForCombos();
-                swapPlaces2(i, i + 1);
+                swapPlacesAt(i, i + 1);
                 if (combos.Count > 0)
                 {
                     foreach (List<int> combo in combos)
@@ -818,9 +812,9 @@ namespace Match3
                 int k = i;
                 while (k + _width < _squareCount)
                 {
-                    swapPlaces2(k, k + _width);
+                    swapPlacesAt(k, k + _width);
                     lookForCombos();
-                    swapPlaces2(k, k + _width);
+                    swapPlacesAt(k, k + _width);
                     if (combos.Count > 0)
                     {
                         bool moveFound = false;
@@ -931,9 +925,9 @@ namespace Match3
                 Piece p = _playField[i];
                 if (p != null && p.id == a_id)
                 {
-                    Piece p2 = p.clone();
-                    p2.item = a_item;
-                    _playField[i] = p2;
+                    Piece changed = p.clone();
+                    changed.item = a_item;
+                    _playField[i] = changed;
                     
                     return;
                 }
@@ -947,41 +941,41 @@ namespace Match3
         public void bomb(int a_bombId, int a_bombItem)
         {
             // a_doNotInvert keeps y in array rows, which getPieceIdAt expects.
-            Point p = getPosFor(a_bombId, true);
-            if (p == null)
+            Point pos = getPosFor(a_bombId, true);
+            if (pos == null)
             {
                 return;
             }
             for (int i = 0; i < _width; i++)
             {
-                Piece p2 = getPlayFieldPiece(getPieceIdAt(i, p.y));
-                if (p2 != null && _items.IndexOf(p2.item) != -1 && p2.item != a_bombItem)
+                Piece piece = getPlayFieldPiece(getPieceIdAt(i, pos.y));
+                if (piece != null && _items.IndexOf(piece.item) != -1 && piece.item != a_bombItem)
                 {
-                    deletePieces.Add(p2.id);
-                    _playField[p2.playFieldIndex] = null;
+                    deletePieces.Add(piece.id);
+                    _playField[piece.playFieldIndex] = null;
                 }
-                if (p2 != null && p2.item == a_bombItem && p2.id != a_bombId)
+                if (piece != null && piece.item == a_bombItem && piece.id != a_bombId)
                 {
-                    explodingBombs.Add(p2.id);
+                    explodingBombs.Add(piece.id);
                 }
             }
             for (int i = 0; i < _height; i++)
             {
-                Piece p2 = getPlayFieldPiece(getPieceIdAt(p.x, i));
-                if (p2 != null && _items.IndexOf(p2.item) != -1 && p2.item != a_bombItem)
+                Piece piece = getPlayFieldPiece(getPieceIdAt(pos.x, i));
+                if (piece != null && _items.IndexOf(piece.item) != -1 && piece.item != a_bombItem)
                 {
-                    deletePieces.Add(p2.id);
-                    _playField[p2.playFieldIndex] = null;
+                    deletePieces.Add(piece.id);
+                    _playField[piece.playFieldIndex] = null;
                 }
-                if (p2 != null && p2.item == a_bombItem && p2.id != a_bombId)
+                if (piece != null && piece.item == a_bombItem && piece.id != a_bombId)
                 {
-                    explodingBombs.Add(p2.id);
+                    explodingBombs.Add(piece.id);
                 }
             }
             // The bomb itself is removed last.
             deletePieces.Add(a_bombId);
-            Piece p3 = getPlayFieldPiece(a_bombId);
-            this._playField[p3.playFieldIndex] = null;
+            Piece bombPiece = getPlayFieldPiece(a_bombId);
+            this._playField[bombPiece.playFieldIndex] = null;
         }
 
     }

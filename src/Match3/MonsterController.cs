@@ -88,8 +88,8 @@ namespace Match3
 
 		void doneFalling () {
 			setReady ();
-			// Bombs and type 6 land without the squash bounce.
-			if (!_isBomb && _type != 6)
+			// Bombs and the key piece land without the squash bounce.
+			if (!_isBomb && _type != BoardController.KEYPIECE)
 			spriteRenderer.transform.DOScale (new Vector3 (0.27f, 0.23f, 0), 0.2f).SetLoops (2, LoopType.Yoyo).SetEase (Ease.InOutQuad);
 		}
 
@@ -163,13 +163,13 @@ namespace Match3
 				DOVirtual.DelayedCall (a_disposeTimeOut, fly);
 			} else if (a_force) {
 				setReady ();
-				Remove2 ();
+				destroyPiece ();
 			} else {
 				DOVirtual.DelayedCall (a_disposeTimeOut, fly);
 			}
 		}
 
-		void Remove2 () {
+		void destroyPiece () {
 			if (gameObject != null) Destroy (gameObject);
 		}
 		
@@ -187,9 +187,9 @@ namespace Match3
 				spriteRenderer.transform.DOScale (Vector3.zero, 0.3f).SetEase (Ease.InBack).OnComplete (doneFlying);
 				SoundController.playSound ("pop2", 1, -1, 0, 0, 1, 4);
 			} else {
-				Vector3 p1 = target.transform.position;
-				float destX = p1.x;
-				float destY = p1.y;
+				Vector3 targetPos = target.transform.position;
+				float destX = targetPos.x;
+				float destY = targetPos.y;
 				
 				Vector3 c1 = new Vector3 (X, Y, -1);
 				// The curve rises 1.28 above both ends, with up to 0.64 random drift to the right
@@ -203,7 +203,7 @@ namespace Match3
 				_t = 0;
 				
 				// Duration is distance divided by 100, e.g. 5 units gives 0.05 s.
-				float duration = Vector3.Distance (p1, transform.position) / 100;
+				float duration = Vector3.Distance (targetPos, transform.position) / 100;
 				
 				DOTween.To (() => t, (x) => t = x, 1, duration).SetEase (Ease.InQuad).OnComplete (doneFlying);
 				// Half the flight time each way, so the grow-and-shrink ends as the flight does.
@@ -213,7 +213,7 @@ namespace Match3
 				string sound;
 				float sound_pitch;
 				
-				if (_type == 6) {
+				if (_type == BoardController.KEYPIECE) {
 					sound = "chimes";
 					sound_pitch = Random.Range (0.9f, 1.1f);
 					SoundController.playSound (sound, 1, -1, 0, 0, sound_pitch);
@@ -231,7 +231,7 @@ namespace Match3
 				target.Add ();
 			}
 
-			Remove2 ();
+			destroyPiece ();
 		}
 
 		/// <summary>
@@ -257,7 +257,7 @@ namespace Match3
 			// Restores the sprite's local offset recorded in Init.
 			spriteRenderer.transform.localPosition = _spritePos;
 		}
-		internal void ChangeToBomb (int _bombPiece) {
+		internal void ChangeToBomb (int a_bombPiece) {
 			_isBomb = true;
 			// CHANGE SPRITES
 			spriteRenderer.sprite = _itemSprite.combined;

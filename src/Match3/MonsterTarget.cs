@@ -16,7 +16,7 @@ namespace Match3
 
         public const int keys_needed = 25;
         
-        Tween dc;
+        Tween _revertCall;
 
         int _needed;
         int _collected;
@@ -46,7 +46,7 @@ namespace Match3
 			case 5:
 				_needed = 40;
 				break;
-			case 6:
+			case BoardController.KEYPIECE:
 				_needed = keys_needed;
 				break;
 			}
@@ -68,8 +68,8 @@ namespace Match3
 
 			// Cancels the pending sprite revert and running image tweens before restarting the
 			// pulse.
-			if (dc != null) {
-				dc.Kill ();
+			if (_revertCall != null) {
+				_revertCall.Kill ();
 			}
 			Image.DOKill ();
 
@@ -111,8 +111,8 @@ namespace Match3
 				return;
 			}
             
-			// Stored in dc so the next Add can cancel the revert.
-			dc = DOVirtual.DelayedCall (1f, setToNormal);
+			// Stored in _revertCall so the next Add can cancel the revert.
+			_revertCall = DOVirtual.DelayedCall (1f, setToNormal);
 		}
 
 		void setToNormal () {

@@ -24,8 +24,7 @@ namespace Match3
         /// </summary>
         public Piece clone()
         {
-            Piece p1 = new Piece(id, item, playFieldIndex, isBonusItem);
-            return p1;
+            return new Piece(id, item, playFieldIndex, isBonusItem);
         }
     }
 }
