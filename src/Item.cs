@@ -93,7 +93,7 @@ public class Item
 	    {
 		    // Reflects the left edge across the width, e.g. x 100 with atlas width 50 becomes 1200
 		    // - 100 - 100 = 1000.
-		    x = (1200 - x) - ((int)atlasRect.width * 2);
+		    x = (Scene.SCENE_WIDTH - x) - ((int)atlasRect.width * 2);
 	    }
 	    updateSceneRect();
     }
