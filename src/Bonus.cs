@@ -38,7 +38,7 @@ public class Bonus: MonoBehaviour
 
 	void Start()
 	{
-		_barWidth = transform.gameObject.transform.GetComponent<RectTransform>().rect.width;
+		_barWidth = GetComponent<RectTransform>().rect.width;
 		for (int i = 0; i < prizes.Length; i++)
         {
             prizes[i].transform.Find("coinlabel").GetComponent<TextMeshProUGUI>().text = string.Empty + _coins[i];

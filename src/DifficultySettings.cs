@@ -69,16 +69,16 @@ public class DifficultySettings
 
     private SearchMode getSearchModeForPlays(int a_playedTimes)
     {
-        SearchMode a = SearchMode.images;
+        SearchMode mode = SearchMode.images;
         if (playedTimes >= 9)
         {
             // From nine plays, every fourth play count (9, 13, 17...) uses shadows.
             if ((a_playedTimes + 3) % 4 == 0)
             {
-                a = SearchMode.shadows;
+                mode = SearchMode.shadows;
             }
         }
 
-        return a;
+        return mode;
     }
 }

@@ -33,8 +33,6 @@ public class DigTile : MonoBehaviour, IPointerDownHandler
 
     public void Init() 
     {
-        // Not read anywhere below.
-        int index = Mathf.RoundToInt(Size.y * Position.y + Position.x);
         bool isFence = true;
         bool forceTree = false;
         // The extra row added by showTiles below the field.

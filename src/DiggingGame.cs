@@ -123,9 +123,9 @@ public class DiggingGame : MonoBehaviour
         // Sorted ascending so index i of _specialTurns matches letter i of _rewards.
         _specialTurns.Sort();
         string s = string.Empty;
-        foreach(int a in _specialTurns)
+        foreach(int turn in _specialTurns)
         {
-            s += a + " ";
+            s += turn + " ";
         }
         Debug.Log("Special Turns: " + s);
     }

@@ -5,7 +5,7 @@ public class Fireworks : MonoBehaviour
     public ParticleSystem FireworksTrail;
     public ParticleSystem FireworksColour;
 
-    private int _numberOfTrialParticles;
+    private int _numberOfTrailParticles;
     private int _numberOfColourParticles;
 
     private void Start()
@@ -19,7 +19,7 @@ public class Fireworks : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        if (FireworksTrail.particleCount > _numberOfTrialParticles)
+        if (FireworksTrail.particleCount > _numberOfTrailParticles)
         {
             SoundController.playSound("fireworks_wiii", 1, -1.0f, 0.0f, 0.0f, Random.Range(0.9f, 1.1f));
         }
@@ -29,7 +29,7 @@ public class Fireworks : MonoBehaviour
             SoundController.playSound("fireworks_boom", 1, -1.0f, 0.0f, 0.0f, Random.Range(0.9f, 1.1f));
         }
 
-        _numberOfTrialParticles = FireworksTrail.particleCount;
+        _numberOfTrailParticles = FireworksTrail.particleCount;
         _numberOfColourParticles = FireworksColour.particleCount;
     }
 }

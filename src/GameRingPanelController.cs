@@ -18,19 +18,19 @@ public class GameRingPanelController : MonoBehaviour
     public void Init()
     {
         Inst = this;
-        rings[0].Init("ring_fire", new Action<RingItemController>(OnClick));
-        rings[1].Init("ring_water", new Action<RingItemController>(OnClick));
-        rings[2].Init("ring_earth", new Action<RingItemController>(OnClick));
-        rings[3].Init("ring_wind", new Action<RingItemController>(OnClick));
+        rings[0].Init("ring_fire", OnClick);
+        rings[1].Init("ring_water", OnClick);
+        rings[2].Init("ring_earth", OnClick);
+        rings[3].Init("ring_wind", OnClick);
 
         CoreGameData.ItemAdded += addItem;
     }
 
     internal void updateRings()
     {
-        foreach (RingItemController rr in rings)
+        foreach (RingItemController ring in rings)
         {
-            rr.UpdateRing();
+            ring.UpdateRing();
         }
     }
 

@@ -75,7 +75,7 @@ public class HiddenObjectGame : MonoBehaviour
         {
             // Quests play a random scene from 0 to 19, chosen before the difficulty settings that
             // read it.
-            CoreGameData.CurrentScene = Random.Range(0, 20);
+            CoreGameData.CurrentScene = Random.Range(0, Portal.PORTALS_PER_LAND);
         }
 
         _difficultySettings = new DifficultySettings(CoreGameData.CurrentScene, Storage.CurrentLand, _isDailyQuest, _isEggQuest);
@@ -140,30 +140,30 @@ public class HiddenObjectGame : MonoBehaviour
 
         SettingsScreen.Event_SetPause += SetPause;
 
-        string across = string.Empty;
+        string specialModes = string.Empty;
 
         // Builds the intro's special-mode line; image search with no mirror leaves it empty so the
         // intro hides it.
         switch (_difficultySettings.searchMode)
         {
             case SearchMode.words:
-                across += Translations.translate("play_mode_words");
+                specialModes += Translations.translate("play_mode_words");
                 break;
             case SearchMode.shadows:
-                across += Translations.translate("play_mode_shadow");
+                specialModes += Translations.translate("play_mode_shadow");
                 break;
         }
 
         if (_difficultySettings.playMode == PlayMode.mirror)
         {
-            if(across != string.Empty)
+            if(specialModes != string.Empty)
             {
-                across += ", ";
+                specialModes += ", ";
             }
-            across += Translations.translate("play_mode_mirrored");
+            specialModes += Translations.translate("play_mode_mirrored");
         }
 
-        across = across.ToUpper();
+        specialModes = specialModes.ToUpper();
 
         string title = Translations.translate("ho_intro_portal", new string[] { Portal.RealPortalNumber(CoreGameData.CurrentScene).ToString() });
         if (_isEggQuest)
@@ -177,7 +177,7 @@ public class HiddenObjectGame : MonoBehaviour
 
         Intro.Show(title, 
             Translations.translate("ho_intro_items", new string[] { _difficultySettings.ItemsToSearch.ToString() }),
-            across == string.Empty ? string.Empty : Translations.translate("ho_intro_special", new string[] { across }));
+            specialModes == string.Empty ? string.Empty : Translations.translate("ho_intro_special", new string[] { specialModes }));
     }
 
     private void SetPause(bool a_state)
@@ -334,7 +334,7 @@ public class HiddenObjectGame : MonoBehaviour
         noiseScreen.enabled = true;
         TutorialPopupSmall.Inst.show("game_too_fast_tapping", 4.5f, false, true);
         scene.locked = true;
-        DOVirtual.DelayedCall(5.0f, new TweenCallback(removeErrorMessage));
+        DOVirtual.DelayedCall(5.0f, removeErrorMessage);
     }
 
     private void removeErrorMessage()

@@ -35,19 +35,19 @@ public class ProgressController : MonoBehaviour
     {
         _totalToBeDone = 0;
         _totalDone = 0;
-        WriteValue(ThisLandPortals, 20, Storage.getHighestUnlockedScene() + 1);
+        WriteValue(ThisLandPortals, Portal.PORTALS_PER_LAND, Storage.getHighestUnlockedScene() + 1);
         WriteValue(ThisLandItems, ItemsAndCollections.getCollectionItemsCount(false), ItemsAndCollections.getCollectionItemsCount(true));
         WriteValue(ThisLandQuests, Missions.getLandMissions().Count, Missions.getCompletedMissions().Count);
-        WriteValue(ThisLandStars, 60, Storage.StarsForLand());
+        WriteValue(ThisLandStars, Portal.PORTALS_PER_LAND * Storage.MAX_STARS_PER_PORTAL, Storage.StarsForLand());
 
         // Only the all-lands rows pass true, so only they feed the overall bar; the this-land rows
         // only set their text.
-        WriteValue(AllLandsPortals, 20 * Storage.setCount, Storage.getUnlockedSceneCount(), true);
+        WriteValue(AllLandsPortals, Portal.PORTALS_PER_LAND * Storage.setCount, Storage.getUnlockedSceneCount(), true);
         WriteValue(AllLandsItems, ItemsAndCollections.getCollectionItemsCount(false, -2), ItemsAndCollections.getCollectionItemsCount(true, -2), true);
         WriteValue(AllLandsQuests, Missions.getLandMissions(-2).Count, Missions.getCompletedMissions(-2).Count, true);
         // Stars and creatures are weighted at 0.33. With 2 sets, 120 possible stars add 39.6 to
         // the total, and 60 earned add 19.8.
-        WriteValue(AllLandsStars, Storage.setCount * 20 * 3, Storage.TotalStars, true, 0.33f);
+        WriteValue(AllLandsStars, Storage.setCount * Portal.PORTALS_PER_LAND * Storage.MAX_STARS_PER_PORTAL, Storage.TotalStars, true, 0.33f);
         if (ReleaseConfig.UseCreatureGame)
             WriteValue(AllLandsCreatures, CardsInfo.TotalCards, CardsInfo.UniqueCardsCollected, true, 0.33f);
         else
@@ -69,7 +69,7 @@ public class ProgressController : MonoBehaviour
         // back key then does nothing.
         try
         {
-            transform.gameObject.GetComponent<PopupEffect>().disable();
+            GetComponent<PopupEffect>().disable();
         }
         catch
         {

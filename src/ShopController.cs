@@ -105,7 +105,7 @@ public class ShopController : MonoBehaviour {
         shop.Reload();
 
         if (!shopAlreadyOpen)
-            shop.gameObject.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
+            shop.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
         background.transform.SetSiblingIndex(1);
 
@@ -127,7 +127,7 @@ public class ShopController : MonoBehaviour {
                     button.transform.SetSiblingIndex(1);
 
                     // pic. hide where covered by other buttons
-                    button.gameObject.transform.GetChild(0).GetComponent<RectTransform>().DOAnchorPosY(0, 0.3f);
+                    button.transform.GetChild(0).GetComponent<RectTransform>().DOAnchorPosY(0, 0.3f);
 
                     float maxHeight = -180;
                     button.GetComponent<RectTransform>().DOAnchorPosY(maxHeight, 0.2f);
@@ -138,7 +138,7 @@ public class ShopController : MonoBehaviour {
                     Description.text = Translations.translate(button.Description_id);
 
                     // also do stretching, since this button should always be on top
-                    button.gameObject.transform.GetChild(0).GetComponent<RectTransform>().DOAnchorPosY(-10f, 0.3f);
+                    button.transform.GetChild(0).GetComponent<RectTransform>().DOAnchorPosY(-10f, 0.3f);
 
                     float maxHeight = -190;
                     button.GetComponent<RectTransform>().DOAnchorPosY(maxHeight, 0.3f);
@@ -171,21 +171,20 @@ public class ShopController : MonoBehaviour {
     }
 
     public void Open(string a_type = "") {
-        var type = a_type;
 
         // When already open, calling with no type closes the shop, so the same button toggles it.
         if (!isPanelOpen) {
             SoftKeys.BackButtonCallback = () => Close();
 
-            if (type != string.Empty) {
-                setSubShop(type);
+            if (a_type != string.Empty) {
+                setSubShop(a_type);
             }
 
             Toggle();
         }else {
             // change tab
-            if (type != string.Empty) {
-                setSubShop(type);
+            if (a_type != string.Empty) {
+                setSubShop(a_type);
             }else {
                 Close();
             }
@@ -193,9 +192,8 @@ public class ShopController : MonoBehaviour {
     }
 
     public void Flash(string a_type) {
-        var type = a_type;
         var entries = shop.GetComponentsInChildren<ShopEntryController>();
-        var scrollPositionSever = false;
+        var scrollPositionSet = false;
         var groupLayout = shop.GetComponent<VerticalLayoutGroup>();
 
         var spacing = groupLayout.spacing;
@@ -208,8 +206,8 @@ public class ShopController : MonoBehaviour {
             if (entry.Item.type.ToString() == a_type) {
                 entry.FlashItem();
 
-                if(!scrollPositionSever) {
-                    scrollPositionSever = true;
+                if(!scrollPositionSet) {
+                    scrollPositionSet = true;
                     var anchor = shop.GetComponent<RectTransform>().anchoredPosition;
                     anchor.y = spacing * i;
                     shop.GetComponent<RectTransform>().anchoredPosition = anchor;
@@ -238,9 +236,9 @@ public class ShopController : MonoBehaviour {
     public void Toggle(bool a_force = false) {
         if (isPanelOpen) {
             if (a_force) {
-                var pos = shopRectTrans.transform.localPosition;
+                var pos = shopRectTrans.localPosition;
                 pos.y = _closeY;
-                shopRectTrans.transform.localPosition = pos;
+                shopRectTrans.localPosition = pos;
                 gameObject.SetActive(false);
             } else {
                 shopRectTrans.DOLocalMoveY(_closeY, 0.5f)

@@ -418,7 +418,7 @@ public class ShopEntryController : MonoBehaviour
 
 	private GameObject getDuplicateOfItem()
 	{
-		GameObject obj = (GameObject) Instantiate(image.gameObject, image.transform.parent);
+		GameObject obj = Instantiate(image.gameObject, image.transform.parent);
 		
 		obj.transform.SetParent(GlobalUICanvas.Inst.transform, true);
 		obj.transform.SetAsFirstSibling();

@@ -57,7 +57,7 @@ public class SubShopController : MonoBehaviour
 			if (item.hasPrice || invAmt > 0)
 			{
 
-				GameObject obj = (GameObject) Instantiate(ShopEntryPrefab, transform);
+				GameObject obj = Instantiate(ShopEntryPrefab, transform);
 				obj.GetComponent<ShopEntryController>().Init(item, "shop", null, Reload);
 			}
 

@@ -109,10 +109,10 @@ public class TreasureChestReward : MonoBehaviour {
 
         // With the default delay of 0 the tap prompt still appears through DOTween, not
         // synchronously.
-        DOVirtual.DelayedCall(a_delay, setReadyToOpen2);
+        DOVirtual.DelayedCall(a_delay, showTapToOpen);
     }
 
-    void setReadyToOpen2()
+    void showTapToOpen()
     {
         // Appends, so the double-reward text set by OnRewardGranted stays above the prompt.
         Description.text += "\n\n" + Translations.translate("treasure_chest_tap_to_open");
@@ -259,21 +259,21 @@ public class TreasureChestReward : MonoBehaviour {
         SoundController.playSound("timpani_roll");
 
         // save original chest scale
-        var v = new Vector3(Chest.transform.localScale.x, Chest.transform.localScale.x, Chest.transform.localScale.x);
+        var chestScale = new Vector3(Chest.transform.localScale.x, Chest.transform.localScale.x, Chest.transform.localScale.x);
 
         // lid and bottom shake, bottom gets taller
         ChestLid.transform.DOShakePosition(chestShakeTime, new Vector3(0.02f, 0.02f, 0.02f), 50, 90, false, false);
         Chest.transform.DOShakePosition(chestShakeTime, 0.05f, 10, 90, false, false);
         Lock.transform.DOShakePosition(chestShakeTime - 0.5f, 0.03f, 30, 90, false, false);
-        Chest.transform.DOScale(new Vector3(v.x, 4.0f, 3), chestShakeTime).SetEase(Ease.OutCirc);
+        Chest.transform.DOScale(new Vector3(chestScale.x, 4.0f, 3), chestShakeTime).SetEase(Ease.OutCirc);
 
         // lid opening, lock knocked
         ChestLid.transform.DOLocalRotate(new Vector3(0, 0, -150), 0.5f).SetDelay(chestShakeTime - 0.5f).SetEase(Ease.OutBounce);
-        Chest.transform.DOScale(v, 2).SetDelay(chestShakeTime - 0.5f).SetEase(Ease.OutElastic);
+        Chest.transform.DOScale(chestScale, 2).SetDelay(chestShakeTime - 0.5f).SetEase(Ease.OutElastic);
 
         ChestLight.DOIntensity(0, 6).SetEase(Ease.InQuad);
 
-        DOVirtual.DelayedCall(chestShakeTime - 0.8f, doLockStuff);
+        DOVirtual.DelayedCall(chestShakeTime - 0.8f, knockLock);
 
         // start particles
         DOVirtual.DelayedCall(chestShakeTime - 0.8f, ParticleSystem.Play);
@@ -335,7 +335,7 @@ public class TreasureChestReward : MonoBehaviour {
         Description.text += "\n" + Translations.translate("treasure_chest_tap_to_close");
     }
 
-    void doLockStuff() {
+    void knockLock() {
         Lock.isKinematic = false;
         // The lock becomes physical only at this point, so it stays in place while shaking and
         // then is knocked backwards along -Z.
